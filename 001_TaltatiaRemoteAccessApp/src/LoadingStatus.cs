@@ -1,0 +1,17 @@
+using System;
+
+namespace Taltatia.RemoteAccess.App
+{
+    /// <summary>
+    /// Enum for display of data loading result.
+    /// </summary>
+    enum LoadingStatus
+    {
+        /// <summary>
+        /// Empty means loading finished with nothing to show, which differs from Loading.
+        /// </summary>
+        Loading,
+        Loaded,
+        Empty
+    }
+}

@@ -1,0 +1,17 @@
+using Taltatia.RemoteAccess.App.ViewModels;
+using System.Threading.Tasks;
+
+namespace Taltatia.RemoteAccess.App.Services
+{
+    /// <summary>
+    /// Each method fills the given filter, choosing the firm by a different key.
+    /// </summary>
+    internal interface IFilterService
+    {
+        public Task SetFirmByAliteoId(vmFilter filter, string aliteoId);
+
+        public Task SetFirmByIDTA(vmFilter filter, string idTa);
+
+        public Task SetFirm(vmFilter filter, string firmId, string assistanceId);
+    }
+}

@@ -1,0 +1,15 @@
+using System.Threading.Tasks;
+
+namespace Taltatia.RemoteAccess.App.ViewModels
+{
+    /// <summary>
+    /// Called each time a view appears, to start loading its data.
+    /// </summary>
+    public interface IViewModel
+    {
+        /// <summary>
+        /// TaskBase that invokes vmViewModel's data loading.
+        /// </summary>
+        Task OnAppearingAsync();
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace Taltatia.RemoteAccess.App.Views;
+
+public partial class vwFirmConnections
+{
+    public vwFirmConnections()
+    {
+        InitializeComponent();
+        Loaded += OnLoaded;
+    }
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        // ItemsSource has no change event of its own, so the dependency property descriptor is
+        // used to resort whenever a new list is assigned.
+        var dpDesc = DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
+        dpDesc?.AddValueChanged(DataGridConnections, OnDataGridConnectionsItemsSourceChanged);
+    }
+
+    private void OnDataGridConnectionsItemsSourceChanged(object sender, EventArgs e)
+    {
+        SortByFavourites();
+    }
+
+    protected void OnDataGridConnectionsDataContextChanged(
+        object sender,
+        DependencyPropertyChangedEventArgs e)
+    {
+        SortByFavourites();
+    }
+
+    private void OnFavouriteClicked(object sender, RoutedEventArgs e)
+    {
+        SortByFavourites();
+    }
+
+    /// <summary>
+    /// Favourites come first, then within each group the default types; clearing first keeps
+    /// repeated calls from stacking duplicate sort keys.
+    /// </summary>
+    private void SortByFavourites()
+    {
+        CollectionViewSource.GetDefaultView(DataGridConnections.Items).SortDescriptions.Clear();
+        CollectionViewSource.GetDefaultView(DataGridConnections.Items).SortDescriptions.Add(
+            new SortDescription("IsFavourite", ListSortDirection.Descending));
+        CollectionViewSource.GetDefaultView(DataGridConnections.Items).SortDescriptions.Add(
+            new SortDescription("DefaultType", ListSortDirection.Descending));
+    }
+}
