@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Taltatia.RemoteAccess.App.Resources;
 using Taltatia.RemoteAccess.App.Utils;
+using Localization = Taltatia.RemoteAccess.App.Resources.Localization;
 using Microsoft.Extensions.Hosting;
 using Serilog;
 

@@ -1,6 +1,5 @@
 using Taltatia.RemoteAccess.App.Resources;
 using Taltatia.RemoteAccess.App.Services;
-using Taltatia.RemoteAccess.App.Services.ApiRequests.Firm;
 using Taltatia.RemoteAccess.App.Services.Dialogs;
 using Taltatia.RemoteAccess.App.Stores;
 using Taltatia.RemoteAccess.App.ViewModels;

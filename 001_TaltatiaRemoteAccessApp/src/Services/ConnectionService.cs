@@ -11,7 +11,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Exec = System.Windows.Application;
-using Status = Taltatia.RemoteAccess.App.ViewModels.vmFirmConnection.Status;
+using Status = Taltatia.RemoteAccess.App.Status;
 
 namespace Taltatia.RemoteAccess.App.Services
 {
@@ -91,7 +91,7 @@ namespace Taltatia.RemoteAccess.App.Services
             }
 
             // Declining the confirmation leaves the connection untouched and reports false.
-            if (ask && !await messageService.OpenAsync(modalStore, Localization.dialog_connection_disconnect, MessageType.CONFIRM, null))
+            if (ask && !await messageService.OpenAsync(modalStore, Localization.dialog_connection_disconnect, MessageType.CONFIRM))
             {
                 return false;
             }           
@@ -124,7 +124,7 @@ namespace Taltatia.RemoteAccess.App.Services
             {
                 return true;
             }
-            if (ask && !await messageService.OpenAsync(Localization.dialog_app_stillActive, MessageType.CONFIRM, null))
+            if (ask && !await messageService.OpenAsync(Localization.dialog_app_stillActive, MessageType.CONFIRM))
             {
                 return false;
             }
@@ -132,7 +132,7 @@ namespace Taltatia.RemoteAccess.App.Services
             // exiting and nothing is disconnected.
             if(!NetworkService.IsNetworkAvailable)
             {
-                if (ask && !await messageService.OpenAsync(Localization.dialog_app_exitNoInternet, MessageType.CONFIRM, null))
+                if (ask && !await messageService.OpenAsync(Localization.dialog_app_exitNoInternet, MessageType.CONFIRM))
                 {
                     return false;
                 }
@@ -172,7 +172,7 @@ namespace Taltatia.RemoteAccess.App.Services
             catch (Exception ex) when (ex is not TaskCanceledException)
             {
                 log.Error(ex, "Failed to disconnect active connections on close");
-                if (ask && !await messageService.OpenAsync(Localization.dialog_app_exitFailed + "\r\n" + ex.Message, MessageType.CONFIRM, null))
+                if (ask && !await messageService.OpenAsync(Localization.dialog_app_exitFailed + "\r\n" + ex.Message, MessageType.CONFIRM))
                 {
                     log.Debug("Forced closing cancelled");
                     return false;

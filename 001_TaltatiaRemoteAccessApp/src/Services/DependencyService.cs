@@ -42,7 +42,7 @@ namespace Taltatia.RemoteAccess.App.Services
         {
             // The loader DLL path must be set before any WebView2 call, using the native folder
             // that matches the process bitness under the current version folder.
-            CoreWebView2Environment.LoaderDllFolderPath = versionService.GetCurrentVersionFolderPath() + "\\runtimes\\" + (Environment.Is64BitProcess ? "win-x64" : "win-x86") + "\\native";
+            CoreWebView2Environment.SetLoaderDllFolderPath(versionService.GetCurrentVersionFolderPath() + "\\runtimes\\" + (Environment.Is64BitProcess ? "win-x64" : "win-x86") + "\\native");
 
             string version;
             try

@@ -1,10 +1,8 @@
 using Taltatia.RemoteAccess.App.Communication;
-using Taltatia.RemoteAccess.App.CustomException;
 using Taltatia.RemoteAccess.App.Models;
 using Taltatia.RemoteAccess.App.Stores;
 using Taltatia.RemoteAccess.App.Utils.Options;
 using Taltatia.RemoteAccess.App.ViewModels;
-using Taltatia.RemoteAccess.App.Views.SettingsPages;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 

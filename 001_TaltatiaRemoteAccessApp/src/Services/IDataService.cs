@@ -33,6 +33,6 @@ namespace Taltatia.RemoteAccess.App.Services
         /// <summary>
         /// Either aliteoId or idTa identifies the firm.
         /// </summary>
-        public Task<(string firmId, string name)> GetFirmIdByIdAsync(string aliteoId, string idTa);
+        public Task<(string firmId, string aliteoId)> GetFirmIdByIdAsync(string aliteoId, string idTa);
     }
 }

@@ -8,10 +8,10 @@ namespace Taltatia.RemoteAccess.App.Services
     /// </summary>
     internal interface IFilterService
     {
-        public Task SetFirmByAliteoId(vmFilter filter, string aliteoId);
+        public Task SetFirmByTeldemexId(vmFilter filter, string teldemexId);
 
         public Task SetFirmByIDTA(vmFilter filter, string idTa);
 
-        public Task SetFirm(vmFilter filter, string firmId, string assistanceId);
+        public Task SetFirm(vmFilter filter, string firmId, string assistanceId = null);
     }
 }

@@ -57,13 +57,13 @@ namespace Taltatia.RemoteAccess.App.Services
             return responseData.Select(e =>
                 new FirmConnectionListingModel {
                     Id = long.Parse(e.AttributeData("id_hesla")),
-                    AccessLevel = (AccessLevel) e.AttributeIntData("uroven_pristupu", (int)AccessLevel.ConnectDisconnect),
+                    AccessLevel = (AccessLevel) e.AttributeIntData("uroven_pristupu", (int)AccessLevel.All),
                     AccessFor = e.AttributeData("pristup_pro"),
-                    Accessibility =  (ConnectionAccessibility) e.AttributeIntData("dosazitelnost", (int) ConnectionAccessibility.Immediate),
-                    AccountValidity = (AccountValidity) e.AttributeIntData("platnost_uctu", (int) AccountValidity.BrowserCloseOrDelay),
+                    Accessibility =  (ConnectionAccessibility) e.AttributeIntData("dosazitelnost", (int) ConnectionAccessibility.WEB),
+                    AccountValidity = (AccountValidity) e.AttributeIntData("platnost_uctu", (int) AccountValidity.Always),
                     Contact = e.AttributeData("kontakt"),
-                    ConnectionType = (ConnectionType) e.AttributeIntData("typ", (int) ConnectionType.MicrosoftRDP),
-                    Target = (Target) e.AttributeIntData("cil", (int) Target.Normal),
+                    ConnectionType = (ConnectionType) e.AttributeIntData("typ", (int) ConnectionType.RDP),
+                    Target = (Target) e.AttributeIntData("cil", (int) Target.Desktop),
                     Name = e.SelectSingleNode("nazev")?.FirstChild?.Value ?? string.Empty,
                     ExternalNotice = e.SelectSingleNode("externi_pozn")?.FirstChild?.Value ?? string.Empty,
                     Reason = e.AttributeIntData("duvod", 0) == 1,
@@ -116,7 +116,7 @@ namespace Taltatia.RemoteAccess.App.Services
             string password = responseData.AttributeData("heslo", "");
             var result = new FirmConnectionDetailModel
             {
-                ConnectionType = (ConnectionType) responseData.AttributeIntData("typ", (int) ConnectionType.MicrosoftRDP),
+                ConnectionType = (ConnectionType) responseData.AttributeIntData("typ", (int) ConnectionType.RDP),
                 IpAddress     = responseData.AttributeData("ip", ""),
                 Domain        = responseData.AttributeData("domena", ""),
                 Username      = responseData.AttributeData("uzivatel", ""),

@@ -166,7 +166,9 @@ internal static class KraHostExtensions
                 retainedFileCountLimit: 10)
             .CreateLogger();
 
-        // dispose: true flushes and closes the logger when the service provider is disposed.
+        // dispose: true flushes and closes the logger when the service provider is disposed. The
+        // static Log, used where no logger is injected, writes to the same logger.
+        Log.Logger = logger;
         builder.Services.AddSerilog(logger, dispose: true);
 
         return builder;

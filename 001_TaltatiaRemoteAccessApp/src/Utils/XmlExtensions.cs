@@ -14,7 +14,7 @@ internal static class XmlExtensions
     /// Tries the exact name, then all lower case, then first letter lowered, then all upper case;
     /// defaultValue if none exists.
     /// </summary>
-    public static string AttributeData(this XmlElement el, string attributeName, string defaultValue)
+    public static string AttributeData(this XmlElement el, string attributeName, string defaultValue = "")
     {
         if (el == null)
         {
@@ -53,7 +53,7 @@ internal static class XmlExtensions
     /// Same name lookup as AttributeData; an empty value gives defaultValue, and unparsable text
     /// gives 0.
     /// </summary>
-    public static int AttributeIntData(this XmlElement el, string attributeName, int defaultValue)
+    public static int AttributeIntData(this XmlElement el, string attributeName, int defaultValue = 0)
     {
         if (el == null)
         {

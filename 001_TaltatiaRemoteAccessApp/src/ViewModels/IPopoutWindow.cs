@@ -30,4 +30,11 @@ namespace Taltatia.RemoteAccess.App.ViewModels
 
         cmdWindowMaximize MaximizeCommand { get; }
     }
+
+    /// <summary>
+    /// A pop-out window typed by the content it shows.
+    /// </summary>
+    internal interface IPopoutWindow<T> : IPopoutWindow
+    {
+    }
 }

@@ -1,5 +1,4 @@
 using Taltatia.RemoteAccess.App.Commands;
-using Taltatia.RemoteAccess.App.Infrastructure;
 using Taltatia.RemoteAccess.App.Models;
 using Taltatia.RemoteAccess.App.Resources;
 using Taltatia.RemoteAccess.App.Services;

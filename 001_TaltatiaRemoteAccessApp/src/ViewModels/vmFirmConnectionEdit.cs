@@ -103,7 +103,7 @@ namespace Taltatia.RemoteAccess.App.ViewModels
             Target = new vmBindable<Target, ConnectionType>(ConnectionType)
             {
                 Getter = () => target,
-                Setter = (value) => { target = ConnectionType.Value == Taltatia.RemoteAccess.App.ConnectionType.RDP ? value : Taltatia.RemoteAccess.App.Target.External; },
+                Setter = (value) => { target = ConnectionType.Value == Taltatia.RemoteAccess.App.ConnectionType.RDP ? value : Taltatia.RemoteAccess.App.Target.OST; },
                 BindSwitch = (enumValue) => enumValue is Taltatia.RemoteAccess.App.ConnectionType.RDP ? (true, true) : (false, false),
                 Value = firmConnection.Target
             };

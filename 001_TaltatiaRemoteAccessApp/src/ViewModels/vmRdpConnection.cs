@@ -92,7 +92,7 @@ internal class vmRdpConnection : vmBase, IConnection, ICanBeReloaded
     public void Redraw(bool force)
     {
         // Without force, a redraw happens only in append mode; other modes skip it.
-        if (!force && options.Value.RdpMode != RdpMode.append)
+        if (!force && options.Value.RdpMode != RdpMode.Reconnect)
         {
             return;
         }

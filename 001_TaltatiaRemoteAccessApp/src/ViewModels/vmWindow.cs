@@ -26,7 +26,7 @@ namespace Taltatia.RemoteAccess.App.ViewModels
 
         private readonly TaskCompletionSource taskCompletionSource = new();
 
-        public bool HasDialogControls => DialogControls != DialogControls.NONE;
+        public bool HasDialogControls => DialogControls != DialogControls.None;
 
         public event Action<bool> Closing;
 

@@ -22,7 +22,7 @@ internal class AppCloseCommandFactory
     /// The home view gets the home close command; any other or missing view model gets the login
     /// close command.
     /// </summary>
-    public cmdBaseAsync GetCommand(vmBase? currentViewModel)
+    public cmdBaseAsync GetCommand(vmBase? currentViewModel = null)
     {
         if (currentViewModel is null)
         {

@@ -2,7 +2,7 @@ using Taltatia.RemoteAccess.App.ViewModels;
 
 namespace Taltatia.RemoteAccess.App.Utils.Connections
 {
-    internal class ConnectionUtils
+    internal static class ConnectionUtils
     {
         /// <summary>
         /// Caches resolved paths per executable name for the process lifetime; entries whose file
@@ -25,7 +25,7 @@ namespace Taltatia.RemoteAccess.App.Utils.Connections
             return (arr[0], null);
         }
 
-        public static (string exePath, string exeArgs) GetExePathAndArgs(vmFirmConnection firmConnection)
+        public static (string exePath, string exeArgs) GetExePathAndArgs(this vmFirmConnection firmConnection)
         {
             if (firmConnection.ConnectionType == ConnectionType.TALTATIA)
             {

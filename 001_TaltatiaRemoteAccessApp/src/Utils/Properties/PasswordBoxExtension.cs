@@ -7,7 +7,7 @@ namespace Taltatia.RemoteAccess.App.Utils.Properties
     public static class PasswordBoxExtension
     {
         public static SecureString GetSecureString(DependencyObject obj) => (SecureString)obj.GetValue(SecureStringProperty);
-        public static void SetSecureString(DependencyObject obj, SecureString value) => obj.SetValue(SecureStringProperty, value);
+        public static void SetSecureString(this DependencyObject obj, SecureString value) => obj.SetValue(SecureStringProperty, value);
 
         public static readonly DependencyProperty SecureStringProperty =
             DependencyProperty.RegisterAttached("SecureString", typeof(SecureString), typeof(PasswordBoxExtension), new PropertyMetadata(null, OnSecureStringChanged));

@@ -30,7 +30,7 @@ namespace Taltatia.RemoteAccess.App.Utils.StyleSelectors
                 throw new ArgumentException("DataGridRowStyleSelector has to be defined with ConnectionDeafultStyle");
             }
 
-            return netItem.DefaultType == vmFirmConnection.DefaultConnectionType.None ? BaseStyle : ConnectionDeafultStyle;
+            return netItem.DefaultType == ConnectionDefault.NO ? BaseStyle : ConnectionDeafultStyle;
         }
     }
 }

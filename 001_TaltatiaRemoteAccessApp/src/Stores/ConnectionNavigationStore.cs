@@ -1,0 +1,28 @@
+using System.Collections.ObjectModel;
+using Taltatia.RemoteAccess.App.Stores.Base;
+using Taltatia.RemoteAccess.App.ViewModels;
+
+namespace Taltatia.RemoteAccess.App.Stores;
+
+/// <summary>
+/// The connection items: those in tabs of the main window, those popped out into their own
+/// windows, and the selected tab.
+/// </summary>
+internal class ConnectionNavigationStore : StoreBase
+{
+    public ObservableCollection<vmConnectionItem> ConnectionItems { get; } = new();
+
+    public ObservableCollection<vmWindow<vmConnectionItem>> PoppedOutConnections { get; } = new();
+
+    private vmConnectionItem? selectedConnectionItem;
+
+    public vmConnectionItem? SelectedConnectionItem
+    {
+        get => selectedConnectionItem;
+        set
+        {
+            selectedConnectionItem = value;
+            OnPropertyChanged(nameof(SelectedConnectionItem));
+        }
+    }
+}
