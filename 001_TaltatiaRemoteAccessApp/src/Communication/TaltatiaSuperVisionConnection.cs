@@ -188,12 +188,6 @@ public class TaltatiaSuperVisionConnection : IDisposable
         { Name = "RemoteAccessCommunication", IsBackground = true };
         threads.Add(thread);
         thread.Start();
-        // The thread has just started, so exception is almost always still null here; errors from
-        // communicate are only captured into it.
-        if (exception != null)
-        {
-            throw new ApplicationException(exception.Message);
-        }
 
         // The timer lowers waitingSeconds once a second, so the loop below ends after about
         // WaitingSeconds; 15 gives about 15 s.
@@ -213,6 +207,12 @@ public class TaltatiaSuperVisionConnection : IDisposable
                 break;
             }
         } while (!ready && waitingSeconds > 0);
+
+        // An error of communicate, such as the server's own error reply, is captured by the thread.
+        if (exception != null)
+        {
+            throw new ApplicationException(exception.Message);
+        }
 
         return response;
     }

@@ -7,8 +7,7 @@ namespace Taltatia.RemoteAccess.App.Services;
 /// <summary>
 /// Keeps each connection item in a tab of the main window or in a pop-out window, moves it between
 /// the two, and follows its connection: a loaded connection is redrawn, one asking for focus is
-/// brought forward, the filter is locked while connected, and a pop-out whose connection ended is
-/// docked back.
+/// brought forward, and a pop-out whose connection ended is docked back.
 /// </summary>
 internal class ConnectionNavigationService : IConnectionNavigationService
 {
@@ -110,7 +109,6 @@ internal class ConnectionNavigationService : IConnectionNavigationService
     private async void OnConnectionItemStatusChanged(vmConnectionItem connectionItem)
     {
         bool disconnected = connectionItem.ConnectionStatus == ConnectionStatus.Disconnected;
-        connectionItem.Filter.IsLocked = !disconnected;
 
         // Re-subscribed on each change, so a connection is followed once while it is not
         // disconnected.

@@ -379,6 +379,11 @@ namespace Taltatia.RemoteAccess.App.Services
             connectionItem.Connection = connection;
             connection.ConnectionStatusChanged += OnConnectionStatusChanged;
             await connection.Connect();
+            // A running external program is tracked so closing the app and its logout record reach it.
+            if (connection is vmExeExternalConnection exeExternalConnection)
+            {
+                connectionStore.ActiveExternalConnections.Add(exeExternalConnection);
+            }
             // Focus goes back to the main window after the connection opens.
             Exec.Current.MainWindow.Focus();
         }

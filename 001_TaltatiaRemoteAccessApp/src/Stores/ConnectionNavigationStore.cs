@@ -12,7 +12,11 @@ internal class ConnectionNavigationStore : StoreBase
 {
     public ObservableCollection<vmConnectionItem> ConnectionItems { get; } = new();
 
-    public ObservableCollection<vmWindow<vmConnectionItem>> PoppedOutConnections { get; } = new();
+    private ObservableCollection<vmWindow<vmConnectionItem>>? poppedOutConnections;
+
+    // Created on first use: a pop-out window is a WPF type, and the store is also built where WPF
+    // doesn't run (the tests).
+    public ObservableCollection<vmWindow<vmConnectionItem>> PoppedOutConnections => poppedOutConnections ??= new();
 
     private vmConnectionItem? selectedConnectionItem;
 

@@ -1,0 +1,4 @@
+using Xunit;
+
+// NetworkService's availability is static: tests that change it must not overlap others.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
