@@ -28,7 +28,7 @@ internal sealed class AppServices : IDisposable
 {
     private readonly IHost host;
 
-    public AppServices()
+    public AppServices(Dictionary<string, string?>? settings = null)
     {
         ContentRoot = Directory.CreateTempSubdirectory("kra-tests").FullName;
         string dataFile = Path.Combine(ContentRoot, "supervision-data.json");
@@ -40,6 +40,7 @@ internal sealed class AppServices : IDisposable
         var builder = Host.CreateEmptyApplicationBuilder(new HostApplicationBuilderSettings { ContentRootPath = ContentRoot });
         builder.Configuration.AddJsonFile(Path.Combine(ContentRoot, "config.json"), true, false);
         builder.Configuration.AddJsonFile(Path.Combine(ContentRoot, "favourites.json"), true, false);
+        builder.Configuration.AddInMemoryCollection(settings ?? new());
         IServiceCollection services = builder.Services;
 
         services.AddSingleton<Serilog.ILogger>(Serilog.Core.Logger.None);
@@ -76,6 +77,8 @@ internal sealed class AppServices : IDisposable
         services.AddSingleton<INetworkService, NetworkService>();
         services.AddSingleton<ApplicationInfoStore>(new ApplicationInfoStore { KSWID = "KSWTEST" });
         services.AddSingleton<IDataService, SVDataService>();
+        services.AddSingleton<IVersionService, VersionService>();
+        services.AddSingleton<IUpdateService, UpdateService>();
         services.AddSingleton<FirmStore>();
         services.AddSingleton<IFirmService, FirmService>();
         services.AddTransient<vmFilter>();
