@@ -38,8 +38,10 @@ internal sealed class AppServices : IDisposable
         Server.Start(IPAddress.Loopback, 0);
 
         var builder = Host.CreateEmptyApplicationBuilder(new HostApplicationBuilderSettings { ContentRootPath = ContentRoot });
-        builder.Configuration.AddJsonFile(Path.Combine(ContentRoot, "config.json"), true, false);
+        // Favourites come first here (the App adds them after config.json): a reload stops at the
+        // first file whose listeners need WPF, and the favourites' must be read again.
         builder.Configuration.AddJsonFile(Path.Combine(ContentRoot, "favourites.json"), true, false);
+        builder.Configuration.AddJsonFile(Path.Combine(ContentRoot, "config.json"), true, false);
         builder.Configuration.AddInMemoryCollection(settings ?? new());
         IServiceCollection services = builder.Services;
 

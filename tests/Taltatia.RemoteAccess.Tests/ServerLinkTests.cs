@@ -109,9 +109,9 @@ public class ServerLinkTests
         using var app = new AppServices();
         var firmService = app.Get<IFirmService>();
 
-        Assert.Equal(("1002", "AL-1002"), await firmService.GetFirmById("AL-1002", null));
-        Assert.Equal(("1001", "AL-1001"), await firmService.GetFirmById(null, "5001"));
-        var missing = await Assert.ThrowsAsync<Exception>(() => firmService.GetFirmById("AL-9999", null));
-        Assert.Contains("AL-9999", missing.Message);
+        Assert.Equal(("1002", "7002"), await firmService.GetFirmById("7002", null));
+        Assert.Equal(("1001", "7001"), await firmService.GetFirmById(null, "5001"));
+        var missing = await Assert.ThrowsAsync<Exception>(() => firmService.GetFirmById("9999", null));
+        Assert.Contains("9999", missing.Message);
     }
 }

@@ -15,20 +15,18 @@ internal class cmdFilterGetFirm : cmdBaseAsync
         this.filterService = filterService;
     }
 
-    public override bool CanExecute(object? parameter)
-    {
-        return parameter is vmFilter filter
-            && !filter.IsLocked
-            && !string.IsNullOrEmpty(filter.AssistanceNumber.Value)
-            && !filter.AssistanceNumber.HasErrors
-            && base.CanExecute(parameter);
-    }
-
     public override Task ExecuteAsync(object? parameter)
     {
         if (parameter is not vmFilter filter)
         {
             throw new ArgumentException($"{nameof(cmdFilterGetFirm)} requires CommandParameter of type {nameof(vmFilter)}", nameof(parameter));
+        }
+
+        // CanExecute is asked only when the command says so, not as the number is typed: an empty
+        // or invalid number is skipped here.
+        if (string.IsNullOrEmpty(filter.AssistanceNumber.Value) || filter.AssistanceNumber.HasErrors)
+        {
+            return Task.CompletedTask;
         }
 
         return filterService.SetFirmByTeldemexId(filter, filter.AssistanceNumber.Value);

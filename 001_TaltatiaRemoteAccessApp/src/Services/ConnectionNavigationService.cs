@@ -45,14 +45,18 @@ internal class ConnectionNavigationService : IConnectionNavigationService
 
     public void Focus(vmConnectionItem connectionItem)
     {
-        var window = FindPopout(connectionItem);
-        if (window != null)
+        if (connectionItem.IsPoppedOut)
         {
-            Focus(window);
+            FocusPopout(connectionItem);
             return;
         }
 
         connectionNavigationStore.SelectedConnectionItem = connectionItem;
+    }
+
+    private void FocusPopout(vmConnectionItem connectionItem)
+    {
+        Focus(FindPopout(connectionItem)!);
     }
 
     public void Focus(vmWindow<vmConnectionItem> connectionItemPopout)

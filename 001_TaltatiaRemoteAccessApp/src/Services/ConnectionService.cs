@@ -385,6 +385,11 @@ namespace Taltatia.RemoteAccess.App.Services
                 connectionStore.ActiveExternalConnections.Add(exeExternalConnection);
             }
             // Focus goes back to the main window after the connection opens.
+            FocusMainWindow();
+        }
+
+        private static void FocusMainWindow()
+        {
             Exec.Current.MainWindow.Focus();
         }
 
