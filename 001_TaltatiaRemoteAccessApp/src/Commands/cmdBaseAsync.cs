@@ -32,6 +32,11 @@ internal abstract class cmdBaseAsync : cmdBase
         {
             await ExecuteAsync(parameter);
         }
+        catch (TaskCanceledException)
+        {
+            // A wait the user cancelled, such as NetworkService's wait for the internet, ends the
+            // command quietly.
+        }
         finally
         {
             IsExecuting = false;

@@ -5,6 +5,7 @@ using Taltatia.RemoteAccess.App.ViewModels;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using ISTaltatia.Loader.CommunicationCore.LoaderCore;
+using Microsoft.Extensions.Configuration;
 
 namespace Taltatia.RemoteAccess.App.Services;
 internal class NetworkService : INetworkService
@@ -31,14 +32,17 @@ internal class NetworkService : INetworkService
     private static bool isNetworkAvailable = true;
 
     private readonly INotificationService notificationService;
+    private readonly string checkAddress;
     private cmdNotificationCancel cancelCommand;
     private const int CHECK_DELAY = 5000;
     private vmNotification? notifiaction;
     private CancellationTokenSource? cts;
 
-    public NetworkService(INotificationService notificationService, cmdNotificationCancel cancelCommand)
+    public NetworkService(INotificationService notificationService, cmdNotificationCancel cancelCommand, IConfiguration configuration)
     {
         this.notificationService = notificationService;
+        // The address pinged to tell whether the internet is there.
+        this.checkAddress = configuration.GetValue("NetworkCheckAddress", "8.8.8.8")!;
         this.cancelCommand = cancelCommand;
         NetworkAvailibilityChanged += OnNetworkAvailibilityChanged;
     }
@@ -83,7 +87,7 @@ internal class NetworkService : INetworkService
                 {
                     // The ping times out after 6000 ms. Any exception counts as offline and the
                     // loop keeps retrying.
-                    var reply = await ping.SendPingAsync("8.8.8.8", 6000);
+                    var reply = await ping.SendPingAsync(checkAddress, 6000);
                     status = reply.Status == IPStatus.Success;
 
                     if(status)

@@ -181,6 +181,9 @@ namespace Taltatia.RemoteAccess.App.Services
 			catch (ApplicationException)
 			{
 				svc?.Dispose();
+				// A lost link waits until the internet answers again; a wait the user cancels ends
+				// the calling job with TaskCanceledException.
+				await networkService.CheckInternetConnection(true);
 				throw;
 			}
 			if (response is null)

@@ -55,7 +55,7 @@ internal class Rdp
         if (connectWhenLoaded)
         {
             connectWhenLoaded = false;
-            Connect();
+            StartSession();
         }
 
         Loaded?.Invoke();
@@ -72,13 +72,19 @@ internal class Rdp
             return;
         }
 
-        if (!container.IsLoaded)
+        SetStatus(ConnectionStatus.Connecting);
+        if (container.IsLoaded)
+        {
+            StartSession();
+        }
+        else
         {
             connectWhenLoaded = true;
-            SetStatus(ConnectionStatus.Connecting);
-            return;
         }
+    }
 
+    private void StartSession()
+    {
         DisconnectedReason = "";
         rdpControl.Server = ip;
         rdpControl.Domain = domain;
