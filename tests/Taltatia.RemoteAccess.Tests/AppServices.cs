@@ -162,7 +162,8 @@ internal sealed class TestDialogs : IMessageService, IDisplayService, IEditServi
 
     public List<(string Message, MessageType Type)> Messages { get; } = new();
 
-    public event Action<uint>? GotFocus;
+    // No window of another process takes the focus here.
+    public event Action<uint>? GotFocus { add { } remove { } }
 
     private Task<bool> Show(string message, MessageType type)
     {
@@ -182,6 +183,5 @@ internal sealed class TestDialogs : IMessageService, IDisplayService, IEditServi
 
     public void Dispose()
     {
-        GotFocus?.Invoke(0);
     }
 }
