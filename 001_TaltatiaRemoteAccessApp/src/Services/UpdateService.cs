@@ -25,8 +25,6 @@ internal class UpdateService : IUpdateService
     private readonly IHostApplicationLifetime hostApplicationLifetime;
     private readonly ILogger log;
 
-    private KraVersion? newest;
-
     public UpdateService(IVersionService versionService, ApplicationInfoStore applicationInfoStore, IOptions<KraSecretOptions> secretOptions,
                          IMessageService messageService, IHostEnvironment environment, IConfiguration configuration,
                          IHostApplicationLifetime hostApplicationLifetime, ILogger log)
@@ -41,9 +39,12 @@ internal class UpdateService : IUpdateService
         this.log = log;
     }
 
+    /// <summary>
+    /// DownloadPath keeps the file name of the newest version, which TryUpdate downloads.
+    /// </summary>
     public async Task LoadUpdateInfo()
     {
-        newest = await versionService.TryGetNewest(secretOptions.Value.Branch);
+        var newest = await versionService.TryGetNewest(secretOptions.Value.Branch);
         applicationInfoStore.CanBeUpdated = newest != null
             && Version.TryParse(applicationInfoStore.ApplicationVersion, out var current)
             && newest.Version > current;
@@ -52,11 +53,12 @@ internal class UpdateService : IUpdateService
 
     public async Task<bool> TryUpdate()
     {
-        if (newest == null)
+        if (string.IsNullOrEmpty(applicationInfoStore.DownloadPath))
         {
             return false;
         }
 
+        var newest = KraVersion.Parse(applicationInfoStore.DownloadPath, secretOptions.Value.Branch);
         var updateFolder = Path.Combine(environment.ContentRootPath, configuration.GetValue<string>("UpdateFolderPath")!);
         Directory.CreateDirectory(updateFolder);
         var zipPath = Path.Combine(updateFolder, newest.Filename);
