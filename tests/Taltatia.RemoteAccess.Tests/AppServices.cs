@@ -63,6 +63,7 @@ internal sealed class AppServices : IDisposable
         services.AddSingleton<MessageFactory>();
         services.AddSingleton<ConnectionNavigationStore>();
         services.AddSingleton<IConnectionNavigationService, ConnectionNavigationService>();
+        services.AddSingleton<IOverlayControlService, OverlayControlService>();
         services.AddSingleton<Func<IConnectionNavigationService>>(s => () => s.GetRequiredService<IConnectionNavigationService>());
         services.AddSingleton<ConnectionItemFactory>();
         services.AddSingleton<cmdConnectionItemAdd>();

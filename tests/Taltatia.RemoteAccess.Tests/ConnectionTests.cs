@@ -97,4 +97,43 @@ public class ConnectionTests
         Assert.Equal(new[] { second, third }, store.ConnectionItems);
         Assert.Same(third, store.SelectedConnectionItem);
     }
+
+    private static async Task<(vmFirm Firm, vmConnectionItem Item, vmExeExternalConnection Program)> ProgramTab(AppServices app)
+    {
+        var (firm, item) = await Tab(app, "Beta Sample Trading");
+        var program = firm.Connections.Connections.Single(c => c.ConnectionType == ConnectionType.EXE);
+        // A program found on this machine's PATH; it is never started here.
+        program.ExeParams = "sh";
+        return (firm, item, app.Get<ConnectionFactory>().CreateExeExternalConnection(item, program));
+    }
+
+    [Fact]
+    public async Task ConnectionThatEndsByItselfLeavesItsTabAndIsNotLoggedOutAgainOnExit()
+    {
+        using var app = new AppServices();
+        var (firm, item, program) = await ProgramTab(app);
+        item.Connection = program;
+        program.ConnectionStatus = ConnectionStatus.Connected;
+
+        // The program exits by itself: ExeExternal reports Disconnecting, then Disconnected.
+        program.ConnectionStatus = ConnectionStatus.Disconnecting;
+        program.ConnectionStatus = ConnectionStatus.Disconnected;
+
+        Assert.Null(item.Connection);
+        Assert.Equal(ConnectionStatus.Disconnected, item.ConnectionStatus);
+        await app.Get<IConnectionService>().ExitDiconnect(item);
+        Assert.DoesNotContain("Logout", await History(app, firm));
+    }
+
+    [Fact]
+    public async Task OnlyATabWhoseConnectionRunsCanBePoppedOut()
+    {
+        using var app = new AppServices();
+        var (_, item, program) = await ProgramTab(app);
+
+        Assert.False(item.PopoutCommand.CanExecute(item));
+        item.Connection = program;
+        program.ConnectionStatus = ConnectionStatus.Connected;
+        Assert.True(item.PopoutCommand.CanExecute(item));
+    }
 }

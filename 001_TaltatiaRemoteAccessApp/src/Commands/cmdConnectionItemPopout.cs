@@ -15,6 +15,16 @@ internal class cmdConnectionItemPopout : cmdBaseAsync
         this.connectionNavigationServiceFactory = connectionNavigationServiceFactory;
     }
 
+    /// <summary>
+    /// Only a tab holding a connection that hasn't ended is popped out: a pop-out whose connection
+    /// ends is docked back.
+    /// </summary>
+    public override bool CanExecute(object? parameter)
+    {
+        return parameter is vmConnectionItem { Connection.ConnectionStatus: not ConnectionStatus.Disconnected }
+            && base.CanExecute(parameter);
+    }
+
     public override Task ExecuteAsync(object? parameter)
     {
         if (parameter is not vmConnectionItem connectionItem)

@@ -26,6 +26,6 @@ internal class cmdExternalNoteShow : cmdBase
             throw new ArgumentException($"{nameof(cmdExternalNoteShow)} requires CommandParameter of type {nameof(vmFirmConnection)}", nameof(parameter));
         }
 
-        _ = displayService.OpenAsync(messageFactory.Create(firmConnection.ExternalNotice, (string)null), $"{firmConnection.Name} - {Localization.externalNote}");
+        _ = displayService.OpenWindowAsync(messageFactory.Create(firmConnection.ExternalNotice, (string)null), $"{firmConnection.Name} - {Localization.externalNote}");
     }
 }

@@ -6,8 +6,8 @@ namespace Taltatia.RemoteAccess.App.Services;
 
 /// <summary>
 /// Keeps each connection item in a tab of the main window or in a pop-out window, moves it between
-/// the two, and follows its connection: a loaded connection is redrawn, one asking for focus is
-/// brought forward, and a pop-out whose connection ended is docked back.
+/// the two, and follows its connection: a loaded connection is redrawn under the overlays, one
+/// asking for focus is brought forward, and an ended one is dropped, its pop-out docked back first.
 /// </summary>
 internal class ConnectionNavigationService : IConnectionNavigationService
 {
@@ -15,14 +15,17 @@ internal class ConnectionNavigationService : IConnectionNavigationService
     private readonly ConnectionItemFactory connectionItemFactory;
     private readonly IPopoutService popoutService;
     private readonly Func<IConnectionService> connectionServiceFactory;
+    private readonly IOverlayControlService overlayControlService;
 
     public ConnectionNavigationService(ConnectionNavigationStore connectionNavigationStore, ConnectionItemFactory connectionItemFactory,
-                                       IPopoutService popoutService, Func<IConnectionService> connectionServiceFactory)
+                                       IPopoutService popoutService, Func<IConnectionService> connectionServiceFactory,
+                                       IOverlayControlService overlayControlService)
     {
         this.connectionNavigationStore = connectionNavigationStore;
         this.connectionItemFactory = connectionItemFactory;
         this.popoutService = popoutService;
         this.connectionServiceFactory = connectionServiceFactory;
+        this.overlayControlService = overlayControlService;
     }
 
     /// <summary>
@@ -135,16 +138,41 @@ internal class ConnectionNavigationService : IConnectionNavigationService
         }
 
         // The connection service docks a disconnected pop-out back into the tabs.
-        var window = FindPopout(connectionItem);
-        if (disconnected && window != null)
+        if (disconnected && connectionItem.IsPoppedOut)
         {
-            await connectionServiceFactory().Disconnect(window, false);
+            await DockBack(connectionItem);
+        }
+
+        // An ended connection leaves its item, which shows its firm again and can connect anew.
+        if (disconnected)
+        {
+            connectionItem.Connection = null;
+        }
+        else if (connectionItem.ConnectionStatus != ConnectionStatus.Disconnecting)
+        {
+            // A connection that starts enables the pop-out. Its end may be reported from a worker
+            // thread (an exited program), so it isn't announced; the command checks each click.
+            connectionItem.PopoutCommand.RaiseCanExecuteChanged();
         }
     }
 
+    /// <summary>
+    /// An external program that exits reports it from a worker thread; the window and the tabs
+    /// change on the UI thread.
+    /// </summary>
+    private Task DockBack(vmConnectionItem connectionItem)
+    {
+        var window = FindPopout(connectionItem)!;
+        return Application.Current.Dispatcher.Invoke(() => connectionServiceFactory().Disconnect(window, false));
+    }
+
+    /// <summary>
+    /// The connection's native window covers the overlays, so they are raised over it again.
+    /// </summary>
     private void OnConnectionLoaded(IConnection connection)
     {
         connection.Redraw(false);
+        overlayControlService.RequestRefresh();
     }
 
     private void OnConnectionFocusRequested(IConnection connection)

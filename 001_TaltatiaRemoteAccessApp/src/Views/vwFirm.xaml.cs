@@ -73,7 +73,9 @@ public partial class vwFirm
     /// <param name="e">Args.</param>
     private void OnMainWindowClosing(object sender, System.ComponentModel.CancelEventArgs e)
     {
-        // The window's closing is the only point at which this view disposes the notice grid.
+        // The window's closing is the only point at which this view disposes the notice grid; a
+        // closing that is cancelled (MainWindow asks first) keeps it for the next firm shown.
+        if (e.Cancel) return;
         noticeDataGrid.Dispose();
     }
 }
