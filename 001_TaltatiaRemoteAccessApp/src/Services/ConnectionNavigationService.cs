@@ -137,15 +137,14 @@ internal class ConnectionNavigationService : IConnectionNavigationService
             }
         }
 
-        // The connection service docks a disconnected pop-out back into the tabs.
-        if (disconnected && connectionItem.IsPoppedOut)
-        {
-            await DockBack(connectionItem);
-        }
-
-        // An ended connection leaves its item, which shows its firm again and can connect anew.
+        // An ended connection leaves its item, which shows its firm again and can connect anew;
+        // a pop-out is first docked back into the tabs by the connection service.
         if (disconnected)
         {
+            if (connectionItem.IsPoppedOut)
+            {
+                await DockBack(connectionItem);
+            }
             connectionItem.Connection = null;
         }
         else if (connectionItem.ConnectionStatus != ConnectionStatus.Disconnecting)
