@@ -38,7 +38,9 @@ namespace Taltatia.RemoteAccess.Loader
             // Logs.
             CreateDefaultDirectories();
 
-            var versions = Directory.GetDirectories(VERSIONS_FOLDER);
+            // A version folder without the app assembly, such as one left by a failed default copy,
+            // doesn't count.
+            var versions = Directory.GetDirectories(VERSIONS_FOLDER).Where(v => File.Exists(Path.Combine(v, APP_ASSEMBLY_NAME_DLL))).ToArray();
 
             if (versions.Length < 1)
             {
@@ -50,7 +52,7 @@ namespace Taltatia.RemoteAccess.Loader
 
                 // Re-read so RunApp gets the freshly copied "0001" folder instead of the empty
                 // array.
-                versions = Directory.GetDirectories(VERSIONS_FOLDER);
+                versions = Directory.GetDirectories(VERSIONS_FOLDER).Where(v => File.Exists(Path.Combine(v, APP_ASSEMBLY_NAME_DLL))).ToArray();
             }
             RunApp(versions);
         }
@@ -67,11 +69,11 @@ namespace Taltatia.RemoteAccess.Loader
             // the newest.
             var latest = versions.OrderBy(s => s).Last();
 
-            var assembly = Assembly.LoadFrom(Path.Combine(VERSIONS_FOLDER, latest, APP_ASSEMBLY_NAME_DLL));
-
             Application app = null;
             try
             {
+                var assembly = Assembly.LoadFrom(Path.Combine(VERSIONS_FOLDER, latest, APP_ASSEMBLY_NAME_DLL));
+
                 // Takes the first defined type named "App" in any namespace; when none exists
                 // First throws, and that is logged below like a failed construction.
                 app = Activator.CreateInstance(assembly.DefinedTypes.First(t => t.Name == "App").AsType(), null) as Application;
@@ -104,8 +106,8 @@ namespace Taltatia.RemoteAccess.Loader
             var def = Path.Combine(VERSIONS_FOLDER, "0001");
             try
             {
-                // FileInfo.CopyTo is called without overwrite, so a partially filled "0001" left
-                // by an earlier failed copy makes this throw.
+                // Files are overwritten, so a partially filled "0001" left by an earlier failed copy
+                // is filled again.
                 CopyDirectory(DEFAULT_FOLDER, def, true);
             }
             catch (Exception ex)
@@ -155,8 +157,7 @@ namespace Taltatia.RemoteAccess.Loader
             }
             catch (Exception ex)
             {
-                // WriteError appends to Logs, which may be gone after the delete above; if that
-                // write throws, the exception leaves Main with no message box.
+                // The delete above may have removed Logs; WriteError creates it again.
                 WriteError(ex, "Failed to delete old folder structure");
                 return false;
             }
@@ -173,6 +174,7 @@ namespace Taltatia.RemoteAccess.Loader
         private static void WriteError(Exception ex, string message)
         {
             var path = Path.Combine(LOGS_FOLDER, "loader.log");
+            Directory.CreateDirectory(LOGS_FOLDER);
 
             var msg = $"{DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss]")} {message}{Environment.NewLine}";
 
@@ -202,7 +204,7 @@ namespace Taltatia.RemoteAccess.Loader
             foreach (FileInfo file in dir.GetFiles())
             {
                 string targetFilePath = Path.Combine(destinationDir, file.Name);
-                file.CopyTo(targetFilePath);
+                file.CopyTo(targetFilePath, true);
             }
 
             if (recursive)
