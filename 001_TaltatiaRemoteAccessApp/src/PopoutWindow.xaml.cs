@@ -26,6 +26,8 @@ namespace Taltatia.RemoteAccess.App
             this.Closing += this.OnClosing;
 
             ThemeService.ThemeUpdated += this.OnThemeUpdated;
+            // The static event would keep a closed window alive.
+            this.Closed += (sender, e) => ThemeService.ThemeUpdated -= this.OnThemeUpdated;
         }
 
         private void OnThemeUpdated()

@@ -42,6 +42,8 @@ internal sealed class AppServices : IDisposable
         // first file whose listeners need WPF, and the favourites' must be read again.
         builder.Configuration.AddJsonFile(Path.Combine(ContentRoot, "favourites.json"), true, false);
         builder.Configuration.AddJsonFile(Path.Combine(ContentRoot, "config.json"), true, false);
+        // The address pinged when the server link fails, as the shipped appsettings.json sets it.
+        builder.Configuration.AddInMemoryCollection(new Dictionary<string, string?> { ["NetworkCheckAddress"] = "127.0.0.1" });
         builder.Configuration.AddInMemoryCollection(settings ?? new());
         IServiceCollection services = builder.Services;
 
@@ -78,6 +80,7 @@ internal sealed class AppServices : IDisposable
         services.AddSingleton<ConnectionFactory>();
         services.AddSingleton<IFilterService, FilterService>();
         services.AddSingleton<INetworkService, NetworkService>();
+        services.AddSingleton<Func<INetworkService>>(s => () => s.GetRequiredService<INetworkService>());
         services.AddSingleton<ApplicationInfoStore>(new ApplicationInfoStore { KSWID = "KSWTEST" });
         services.AddSingleton<IDataService, SVDataService>();
         services.AddSingleton<IVersionService, VersionService>();
@@ -133,17 +136,30 @@ internal sealed class AppServices : IDisposable
 internal sealed class ServerClientService : IClientService
 {
     private readonly TaltatiaSuperVisionConnection connection;
+    private readonly INetworkService networkService;
 
-    public ServerClientService(TaltatiaSuperVisionConnection connection)
+    public ServerClientService(TaltatiaSuperVisionConnection connection, INetworkService networkService)
     {
         this.connection = connection;
+        this.networkService = networkService;
     }
 
     public Task<bool> TryLogIn(vmLogin login) => throw new NotSupportedException();
 
     public async Task<SuperVisionCommData> Communicate(SuperVisionCommData requestData)
     {
-        var response = await Task.Run(() => connection.OpenConnectionAndCommunicate(requestData));
+        SuperVisionCommData response;
+        try
+        {
+            response = await Task.Run(() => connection.OpenConnectionAndCommunicate(requestData));
+        }
+        catch (ApplicationException)
+        {
+            // A failed link waits for the internet, which the user may cancel.
+            await networkService.CheckInternetConnection(true);
+            throw;
+        }
+
         if (response.MsgException is not null)
         {
             throw new Exception(response.MsgException.ToString());

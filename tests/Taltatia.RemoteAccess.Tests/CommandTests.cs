@@ -1,5 +1,6 @@
 using Taltatia.RemoteAccess.App.Commands;
 using Taltatia.RemoteAccess.App.Services;
+using Taltatia.RemoteAccess.App.Stores;
 using Xunit;
 
 namespace Taltatia.RemoteAccess.Tests;
@@ -25,6 +26,29 @@ public class CommandTests
         await done.Task.WaitAsync(TimeSpan.FromSeconds(20));
         Assert.True(command.CanExecute(firm));
         Assert.NotNull(firm.LoggedUsers.LoggedUsers);
+    }
+
+    [Fact]
+    public async Task EditWhoseWaitForTheInternetIsCancelledEnds()
+    {
+        using var app = new AppServices(new() { ["NetworkCheckAddress"] = "nonexistent.invalid" });
+        var firm = await app.LoadFirm("Beta Sample Trading");
+        await app.Get<IFirmService>().LoadConnections(firm);
+        await app.Get<IConnectionNavigationService>().OpenConnectionItem(true);
+        var connection = firm.Connections.Connections.First();
+        var command = app.Get<cmdFirmConnectionEdit>();
+        var done = new TaskCompletionSource();
+        command.IsExecutingChanged += () => { if (!command.IsExecuting) done.TrySetResult(); };
+
+        // The server link fails, and the user cancels the wait for the internet.
+        app.Server.Stop();
+        command.Execute(connection);
+        Assert.True(SpinWait.SpinUntil(() => !NetworkService.IsNetworkAvailable, TimeSpan.FromSeconds(30)));
+        app.Get<NotificationStore>().Notifications.Single().ActionCommand.Execute(null);
+        await done.Task.WaitAsync(TimeSpan.FromSeconds(20));
+
+        Assert.False(connection.IsEditing);
+        Assert.True(command.CanExecute(connection));
     }
 
     [Fact]

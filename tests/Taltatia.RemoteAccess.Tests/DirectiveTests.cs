@@ -31,5 +31,7 @@ public class DirectiveTests
         Assert.Equal(url, (" " + directive).GetDirective("URL_PATH"));
         Assert.Equal(url, (" " + directive).GetDirective("url_path", StringComparison.OrdinalIgnoreCase));
         Assert.Equal("#URL_PATH=kra://fid@7/;", "kra://fid@7/".ToDirective("URL_PATH"));
+        // A message cut off inside its end tag holds no value.
+        Assert.Equal("", (" " + directive)[..^8].GetDirective("URL_PATH"));
     }
 }

@@ -36,6 +36,11 @@ public class FirmScreenTests
         edit.ValidUntil.Value = edit.ValidFrom.Value.AddDays(-1);
         Assert.False(edit.Validate());
         Assert.Equal(Localization.validUntil_invalid, edit.Error);
+
+        // A field that IsRequired makes mandatory reports an empty value.
+        var contact = new vmValidatable<string> { IsRequired = () => true, RequiredValidation = v => string.IsNullOrEmpty(v) ? Localization.contact_required : "" };
+        contact.Value = "";
+        Assert.Equal(Localization.contact_required, contact.Errors.Single());
     }
 
     [Fact]

@@ -1,4 +1,6 @@
+using System.Net;
 using ISTaltatia.Loader.CommunicationCore.LoaderCore;
+using SuperVisionServer;
 using Taltatia.RemoteAccess.App;
 using Taltatia.RemoteAccess.App.Communication;
 using Taltatia.RemoteAccess.App.Services;
@@ -28,6 +30,22 @@ public class ServerLinkTests
         Assert.Equal("KSWTEST", valid.id_kswxxx);
         Assert.False(invalid!.platnost);
         Assert.False(string.IsNullOrEmpty(invalid.zprava));
+    }
+
+    [Fact]
+    public void ConnectionCheckThatFindsItsServerGoneMovesToOneThatAnswers()
+    {
+        using var app = new AppServices();
+        using var second = new StandInServer(Path.Combine(app.ContentRoot, "supervision-data.json"));
+        second.Start(IPAddress.Loopback, 0);
+        var connection = new TaltatiaSuperVisionConnection(new List<ServerAddress> { new() { Host = "127.0.0.1", Port = app.Server.Port }, new() { Host = "127.0.0.1", Port = second.Port } });
+        Assert.True(connection.CheckConnectionDone());
+        Assert.Equal(app.Server.Port, connection.ServerAddress.Port);
+
+        // The failed check starts the corrector, which takes the server that answers.
+        app.Server.Stop();
+        Assert.False(connection.CheckConnectionDone());
+        Assert.True(SpinWait.SpinUntil(() => connection.ServerAddress.Port == second.Port, TimeSpan.FromSeconds(30)));
     }
 
     [Fact]

@@ -42,7 +42,8 @@ public class UpdateTests
     {
         using var source = new UpdateSource(new()
         {
-            ["release/versions.xml"] = "<Versions><Version>kra_1.9.5.zip</Version><Version>kra_1.10.0.zip</Version><Version>kra_1.2.0.zip</Version></Versions>"u8.ToArray(),
+            // A name without a version reads as 0.0.
+            ["release/versions.xml"] = "<Versions><Version>kra_1.9.5.zip</Version><Version>kra_1.10.0.zip</Version><Version>kra_1.2.0.zip</Version><Version>kra_notes</Version></Versions>"u8.ToArray(),
             ["test/versions.xml"] = "<Versions><Version>kra_3.0.0.zip</Version></Versions>"u8.ToArray(),
         });
         using var app = UpdateApp(source);

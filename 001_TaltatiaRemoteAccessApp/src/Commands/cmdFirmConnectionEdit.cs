@@ -72,6 +72,13 @@ namespace Taltatia.RemoteAccess.App.Commands
                 // is built from it, so the editor shows current server data.
                 await firmService.LoadConnectionDetail(  firmConnection.Firm, firmConnection, Status.ConnectionChange, vmFilter.AssistanceNumber.Value);
             }
+            catch (TaskCanceledException)
+            {
+                // A cancelled network wait ends the edit too.
+                firmConnection.IsEditing = false;
+                RaiseCanExecuteChanged();
+                throw;
+            }
             catch (Exception ex) when (ex is not TaskCanceledException)
             {
                 log.Error(ex, "Failed to load connection detail on edit");
@@ -101,14 +108,19 @@ namespace Taltatia.RemoteAccess.App.Commands
             {
                 await firmService.UpdateConnection(firmConnection.Firm, firmConnectionEdit);
             }
+            catch (TaskCanceledException)
+            {
+                firmConnection.IsEditing = false;
+                RaiseCanExecuteChanged();
+                throw;
+            }
             catch (Exception ex) when (ex is not TaskCanceledException)
             {
                 log.Error(ex, "Failed update connection detail");
                 await messageService.OpenAsync(Localization.error_connection_update, MessageType.ERROR, ex);
             }
 
-            // Reached after both a successful update and a handled update error; a
-            // TaskCanceledException from the load or update skips this reset.
+            // Reached after both a successful update and a handled update error.
             firmConnection.IsEditing = false;
             RaiseCanExecuteChanged();
         }

@@ -453,11 +453,11 @@ public class TaltatiaSuperVisionConnection : IDisposable
         {
             if (!connectionDone)
             {
-                // The corrector thread is created and configured here but not started in this
-                // method.
+                // The corrector thread looks for a server that answers in the background.
                 TaltatiaThread corrector = new TaltatiaThread(new System.Threading.ThreadStart(correctConnectionThreadBody), "TaltatiaDistributionConnection CorrectConnectionThread");
                 corrector.IsBackground = true;
                 corrector.Priority = ThreadPriority.Lowest;
+                corrector.Start();
             }
         }
     }

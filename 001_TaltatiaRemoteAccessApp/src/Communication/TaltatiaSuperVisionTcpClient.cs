@@ -36,8 +36,8 @@ public class TaltatiaSuperVisionTcpClient : TaltatiaTcpClientContractBase<ITalta
                 throw new ApplicationException("ProcessCommunicationWithResponse SendWithResponse failed\r\n--\r\n" + err);
         }
 
-        // If no buffer is received, receivedData stays null and the MessageType check below throws
-        // NullReferenceException.
+        // If no buffer is received, receivedData stays null and null is returned, which the
+        // connection reports as a server that is not available.
         SuperVisionCommData receivedData = null;
         if (bufferDataReceived != null)
         {
@@ -47,7 +47,7 @@ public class TaltatiaSuperVisionTcpClient : TaltatiaTcpClientContractBase<ITalta
 
         // A server-side failure comes back as MessageType "Exception" and is rethrown here with
         // the remote exception text as the inner exception.
-        if (receivedData.MessageType == "Exception" && receivedData.MsgException != null)
+        if (receivedData?.MessageType == "Exception" && receivedData.MsgException != null)
             throw new ApplicationException(receivedData.MsgException.Message, new Exception(receivedData.MsgException.ExceptionString));
 
         return receivedData;

@@ -67,6 +67,10 @@ internal class OverlayControl : ContentControl, IDisposable
 
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
+        // A second Loaded (after an unload, e.g. a tab switch) keeps the overlay window it has.
+        if (OverlayWindow is not null)
+            return;
+
         // The content declared in XAML moves to the overlay window, and this control then holds
         // only the host.
         var content = this.Content;

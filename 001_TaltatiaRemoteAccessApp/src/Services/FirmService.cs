@@ -53,9 +53,9 @@ internal class FirmService : IFirmService
             }
         }
 
-        // Removal can only be needed when more firms remain than were returned. Every returned id
-        // is by now in current, so a smaller reply is the only sign of stale entries.
-        if (firms.Count < current.Count)
+        // Removal can only be needed when more firms remain than distinct ids were returned. Every
+        // returned id is by now in current, so a smaller reply is the only sign of stale entries.
+        if (firms.Select(f => f.Id).Distinct().Count() < current.Count)
         {
             // The ToList snapshot is needed because the loop removes from the list it is
             // filtering.

@@ -72,6 +72,7 @@ internal class LifetimeService: IHostedService
             var dependencyService = serviceProvider.GetRequiredService<DependencyService>();
             if (!await dependencyService.CheckDependencies())
             {
+                handled = true;
                 hostApplicationLifetime.StopApplication();
                 return;
             }
@@ -91,7 +92,9 @@ internal class LifetimeService: IHostedService
             var messageService = serviceProvider.GetRequiredService<Dialogs.IMessageService>();
             serviceProvider.GetRequiredService<ILogger>().Error(exc, "Failed to start application");
             await messageService.OpenWindowAsync(Resources.Localization.error_internal, MessageType.ERROR, exc);
-            Application.Current.MainWindow.Close();
+            // The main window was never shown, so there are no window settings to save.
+            handled = true;
+            Application.Current.MainWindow?.Close();
             hostApplicationLifetime.StopApplication();
         }
     }
@@ -100,8 +103,8 @@ internal class LifetimeService: IHostedService
     {
         var remoteLinkService = serviceProvider.GetRequiredService<IRemoteLinkService>();
 
-        // Settings are saved only when the main window was actually shown. Both early exits in
-        // StartAsync set handled.
+        // Settings are saved only when the main window was actually shown. Every early exit in
+        // StartAsync sets handled.
         if (!handled)
         {
             var options = serviceProvider.GetRequiredService<IWritableOptions<KraOptions>>();

@@ -148,6 +148,7 @@ namespace Taltatia.RemoteAccess.App.Services
 			catch (Exception ex)
 			{
 				svc?.Dispose();
+				svc = null;
 
 				log.Error(ex, "Failed to log in");
 				await messageService.OpenAsync(Localization.error_login, MessageType.ERROR, ex);
@@ -181,6 +182,7 @@ namespace Taltatia.RemoteAccess.App.Services
 			catch (ApplicationException)
 			{
 				svc?.Dispose();
+				svc = null;
 				// A lost link waits until the internet answers again; a wait the user cancels ends
 				// the calling job with TaskCanceledException.
 				await networkService.CheckInternetConnection(true);

@@ -19,8 +19,9 @@ public class HwndHostExtended : HwndHost
     {
         if (ChildHandle == IntPtr.Zero)
         {
-            // An empty HandleRef means no native window is embedded.
-            return new(); // no handle is provided
+            // HwndHost takes no empty handle: an empty child window of the host's own stands in
+            // when no handle is provided.
+            return new HandleRef(this, Interop.CreateWindowEx(0, "static", "", WS_CHILD, 0, 0, 0, 0, hwndParent.Handle, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero));
         }
 
         Interop.SetParent(ChildHandle, hwndParent.Handle);
@@ -31,5 +32,9 @@ public class HwndHostExtended : HwndHost
     }
 
     protected override void DestroyWindowCore(HandleRef hwnd)
-    { }
+    {
+        // Only the empty window made in BuildWindowCore is the host's to destroy.
+        if (ChildHandle == IntPtr.Zero)
+            Interop.DestroyWindow(hwnd.Handle);
+    }
 }

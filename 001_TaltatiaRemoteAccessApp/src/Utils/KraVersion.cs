@@ -42,7 +42,7 @@ namespace Taltatia.RemoteAccess.App.Utils
             }
 
             var index = version.LastIndexOf('.');
-            version = version.Substring(0, index);
+            version = version.Substring(0, Math.Max(index, 0));
             if (System.Version.TryParse(version, out var v))
             {
                 return v;

@@ -360,8 +360,12 @@ namespace Taltatia.RemoteAccess.App.Utils
                 // mark my request for next client items process
                 TaltatiaTcpShared.Info("RemoteLink: wakeUp my");
                 // Withdraws the unanswered request by marking it Processed, so the listener's
-                // readData skips it later. The status read above is still returned.
-                writeProcessed(false);
+                // readData skips it later. A withdrawal that finds the request already Processed
+                // came too late: the listener has claimed it, and the status is read again.
+                if (!writeProcessed(false))
+                {
+                    status = readProcessed();
+                }
             }
             catch (UnauthorizedAccessException)
             {
@@ -596,10 +600,10 @@ namespace Taltatia.RemoteAccess.App.Utils
                             {
                                 var suffix = "kra";
 
-                                EventWaitHandle waitForWakeUpHandle = new EventWaitHandle(false, EventResetMode.ManualReset, memoryWakeUpHandleName + suffix);
+                                using EventWaitHandle waitForWakeUpHandle = new EventWaitHandle(false, EventResetMode.ManualReset, memoryWakeUpHandleName + suffix);
                                 // Reset so this request does not wake the loop again.
                                 waitForWakeUpHandle.Reset();
-                                EventWaitHandle fireWakeUpCallback = new EventWaitHandle(false, EventResetMode.ManualReset, memoryWakeUpCallbackName);
+                                using EventWaitHandle fireWakeUpCallback = new EventWaitHandle(false, EventResetMode.ManualReset, memoryWakeUpCallbackName);
                                 // Processed is written before this is set because the sender reads
                                 // the status byte as soon as its wait returns.
                                 fireWakeUpCallback.Set();

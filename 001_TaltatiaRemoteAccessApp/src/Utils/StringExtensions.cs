@@ -1385,6 +1385,7 @@ internal static class StringExtensions
                                 pos2++;
                                 if (pos2 == len)
                                 {
+                                    isFound = false;
                                     break;
                                 }
 

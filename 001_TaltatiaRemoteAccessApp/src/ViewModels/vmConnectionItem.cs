@@ -68,10 +68,14 @@ internal class vmConnectionItem : vmBase
     public IConnection? Connection
     {
         get => connection;
-        // The handler is added to the new connection, but nothing here removes it from the old
-        // one, so a replaced connection still raises events on this item.
+        // The handler moves from the old connection to the new one, so a replaced connection
+        // raises no more events on this item.
         set
         {
+            if (connection != null)
+            {
+                connection.ConnectionStatusChanged -= OnConnectionStatusChanged;
+            }
             connection = value;
 
             if (connection != null)

@@ -39,10 +39,9 @@ namespace Taltatia.RemoteAccess.App.ViewModels
         public LoadingStatus LoadingStatus => loggedUsers is null ? LoadingStatus.Loading : loggedUsers.Count == 0 ? LoadingStatus.Empty : LoadingStatus.Loaded;
 
         /// <summary>
-        /// With MaxCount 0 this is true for any non-empty list, even though LoggedUsersToShow then
-        /// shows every entry.
+        /// With MaxCount 0 (no limit) this is false, as LoggedUsersToShow then shows every entry.
         /// </summary>
-        public bool HasMoreThanMax => loggedUsers is not null && loggedUsers.Count > maxCount;
+        public bool HasMoreThanMax => loggedUsers is not null && maxCount > 0 && loggedUsers.Count > maxCount;
 
         public ObservableCollection<vmLoggedUser> LoggedUsersToShow
         {

@@ -72,8 +72,7 @@ namespace Taltatia.RemoteAccess.App.ViewModels
             };
 
             // The username must start with "KSW", ignoring case; the default value takes the first
-            // three characters of the machine name, which throws if the name is shorter than
-            // three.
+            // three characters of the machine name, or all of a shorter one.
             Username = new vmBindable<string, bool>(
                 WindowsIntegrated,
                 value => !value.StartsWith("KSW", StringComparison.OrdinalIgnoreCase)
@@ -81,7 +80,7 @@ namespace Taltatia.RemoteAccess.App.ViewModels
             {
                 Getter = () => applicationInfoStore.Username,
                 Setter = value => applicationInfoStore.Username = value,
-                Value = "KSW" + Environment.MachineName.Substring(0, 3),
+                Value = "KSW" + Environment.MachineName.Substring(0, Math.Min(3, Environment.MachineName.Length)),
                 EraseOnDisable = false,
                 RequiredValidation = value => string.IsNullOrEmpty(value)
                                    ? Localization.username_empty : string.Empty,

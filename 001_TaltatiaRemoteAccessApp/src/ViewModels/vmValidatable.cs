@@ -116,9 +116,8 @@ namespace Taltatia.RemoteAccess.App.ViewModels
                 // errors.
                 if (!Enabled) return;
 
-                // This checks the stored flag, not IsRequired, so a field required only through
-                // IsRequired skips RequiredValidation.
-                if (required)
+                // Required asks IsRequired when it is set, else the stored flag.
+                if (Required)
                 {
                     var error = RequiredValidation?.Invoke(value);
 

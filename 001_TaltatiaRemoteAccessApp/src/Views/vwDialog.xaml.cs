@@ -10,6 +10,8 @@ namespace Taltatia.RemoteAccess.App.Views
         {
             this.InitializeComponent();
             ThemeService.ThemeUpdated += this.OnThemeUpdated;
+            // The static event would keep a closed dialog alive; OnLoaded subscribes again.
+            this.Unloaded += (sender, e) => ThemeService.ThemeUpdated -= this.OnThemeUpdated;
         }
 
         private void OnThemeUpdated()
@@ -20,6 +22,8 @@ namespace Taltatia.RemoteAccess.App.Views
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            ThemeService.ThemeUpdated -= this.OnThemeUpdated;
+            ThemeService.ThemeUpdated += this.OnThemeUpdated;
             // Both calls are made so the dialog holds both logical and keyboard focus and receives
             // keys at once.
             this.Focus();

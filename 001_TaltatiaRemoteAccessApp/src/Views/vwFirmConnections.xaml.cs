@@ -12,6 +12,7 @@ public partial class vwFirmConnections
     {
         InitializeComponent();
         Loaded += OnLoaded;
+        Unloaded += OnUnloaded;
     }
 
     private void OnLoaded(object sender, RoutedEventArgs e)
@@ -20,6 +21,13 @@ public partial class vwFirmConnections
         // used to resort whenever a new list is assigned.
         var dpDesc = DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
         dpDesc?.AddValueChanged(DataGridConnections, OnDataGridConnectionsItemsSourceChanged);
+    }
+
+    private void OnUnloaded(object sender, RoutedEventArgs e)
+    {
+        // The descriptor holds the view until its handler is removed; the next Loaded adds it again.
+        var dpDesc = DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
+        dpDesc?.RemoveValueChanged(DataGridConnections, OnDataGridConnectionsItemsSourceChanged);
     }
 
     private void OnDataGridConnectionsItemsSourceChanged(object sender, EventArgs e)

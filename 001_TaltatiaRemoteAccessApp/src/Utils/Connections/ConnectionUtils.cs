@@ -96,15 +96,18 @@ namespace Taltatia.RemoteAccess.App.Utils.Connections
                     if (commandLine != null)
                     {
                         var startQuotIdx = commandLine.IndexOf('"', 0);
-                        // Searching from index 1 finds the closing quote only when the command
-                        // line begins with a quote, e.g. "C:\x\a.exe" "%1" gives C:\x\a.exe.
+                        // A quoted path ends at the closing quote, e.g. "C:\x\a.exe" "%1" gives
+                        // C:\x\a.exe; an unquoted one at the first space, e.g. C:\x\a.exe %1.
                         var endQuotIdx = commandLine.IndexOf('"', 1);
 
-                        taltatiaExePath = commandLine.Substring(startQuotIdx + 1, endQuotIdx - 1);
+                        taltatiaExePath = startQuotIdx == 0
+                            ? commandLine.Substring(startQuotIdx + 1, endQuotIdx - 1)
+                            : commandLine.Split(' ')[0];
                     }
                 }
 
-                if (taltatiaExePath != null)
+                // A registered path whose file is gone falls through to the fixed locations.
+                if (taltatiaExePath != null && File.Exists(taltatiaExePath))
                 {
                     return taltatiaExePath;
                 }

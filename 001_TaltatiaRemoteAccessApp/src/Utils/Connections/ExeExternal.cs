@@ -36,7 +36,8 @@ namespace Taltatia.RemoteAccess.App.Utils.Connections
             {
                 EnableRaisingEvents = true
             };
-            // Standard input and error are redirected for the started process.
+            // Standard input and error are redirected for the started process; Connect reads the
+            // error output so that it never fills.
             this.process.StartInfo = new ProcessStartInfo(exePath)
             {
                 Arguments = args,
@@ -67,6 +68,7 @@ namespace Taltatia.RemoteAccess.App.Utils.Connections
 
             ConnectionStatus = ConnectionStatus.Connecting;
             this.process.Start();
+            this.process.BeginErrorReadLine();
             // WaitForInputIdle throws for a process without a message loop, which leaves the
             // status at Connecting.
             this.process.WaitForInputIdle();
@@ -76,7 +78,10 @@ namespace Taltatia.RemoteAccess.App.Utils.Connections
         private void OnExited(object sender, EventArgs e)
         {
             // Raised by the process exiting on its own; the status passes through Disconnecting so
-            // listeners see the same sequence as with Disconnect.
+            // listeners see the same sequence as with Disconnect. The exit of a process that
+            // Disconnect killed has been reported already.
+            if (ConnectionStatus is ConnectionStatus.Disconnecting or ConnectionStatus.Disconnected)
+                return;
             ConnectionStatus = ConnectionStatus.Disconnecting;
             Dispose();
             ConnectionStatus = ConnectionStatus.Disconnected;

@@ -79,10 +79,15 @@ namespace Taltatia.RemoteAccess.App.Utils.Connections
 
 		public override async void Connect()
 		{
+			if (ConnectionStatus != ConnectionStatus.Disconnected)
+				return;
 			base.Connect();
 			//We need to wait a bit until the process launches its own window
 			while (process.MainWindowHandle == IntPtr.Zero)
 			{
+				// A process that exits without a window has nothing to embed.
+				if (process.HasExited)
+					return;
 				await Task.Delay(200);
 				// Process caches MainWindowHandle, so without Refresh the loop would keep reading
 				// zero.
