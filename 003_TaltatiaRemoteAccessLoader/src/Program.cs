@@ -38,9 +38,7 @@ namespace Taltatia.RemoteAccess.Loader
             // Logs.
             CreateDefaultDirectories();
 
-            // A version folder without the app assembly, such as one left by a failed default copy,
-            // doesn't count.
-            var versions = Directory.GetDirectories(VERSIONS_FOLDER).Where(v => File.Exists(Path.Combine(v, APP_ASSEMBLY_NAME_DLL))).ToArray();
+            var versions = GetVersions();
 
             if (versions.Length < 1)
             {
@@ -52,9 +50,18 @@ namespace Taltatia.RemoteAccess.Loader
 
                 // Re-read so RunApp gets the freshly copied "0001" folder instead of the empty
                 // array.
-                versions = Directory.GetDirectories(VERSIONS_FOLDER).Where(v => File.Exists(Path.Combine(v, APP_ASSEMBLY_NAME_DLL))).ToArray();
+                versions = GetVersions();
             }
             RunApp(versions);
+        }
+
+        /// <summary>
+        /// A version folder without the app assembly, such as one left by a failed default copy,
+        /// doesn't count.
+        /// </summary>
+        private static string[] GetVersions()
+        {
+            return Directory.GetDirectories(VERSIONS_FOLDER).Where(v => File.Exists(Path.Combine(v, APP_ASSEMBLY_NAME_DLL))).ToArray();
         }
 
         /// <summary>
