@@ -71,7 +71,7 @@ namespace Taltatia.RemoteAccess.Loader
         [MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
         private static void RunApp(string[] versions)
         {
-            // Ordinal string sort on full paths, so "0010" sorts after "0009" but "10" sorts
+            // Culture-aware string sort on full paths, so "0010" sorts after "0009" but "10" sorts
             // before "9"; version folder names must share one zero-padded width for Last() to pick
             // the newest.
             var latest = versions.OrderBy(s => s).Last();
@@ -148,9 +148,9 @@ namespace Taltatia.RemoteAccess.Loader
             // The match needs a backslash separator, so it only recognizes Windows paths; finding
             // any "app"-prefixed folder under the local folder wipes the whole tree, Versions and
             // Logs included.
-            var oldPath = Directory.GetDirectories(LOCAL_FOLDER).Any(path => path.Contains(@"Taltatia Remote Access\app", StringComparison.Ordinal));
+            var hasOldAppFolder = Directory.GetDirectories(LOCAL_FOLDER).Any(path => path.Contains(@"Taltatia Remote Access\app", StringComparison.Ordinal));
 
-            if (!oldPath)
+            if (!hasOldAppFolder)
             {
                 return true;
             }
