@@ -11,10 +11,10 @@ namespace Taltatia.RemoteAccess.App.Host
             DataContext = null;
             // Reads the non-public HostContainerInternal property by reflection; if it is absent
             // or not disposable, that step is skipped.
-            var winFromHostProperty = typeof(WindowsFormsHost).GetProperty("HostContainerInternal", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty);
-            if (winFromHostProperty?.GetValue(this, null) is IDisposable disposableHostProperty)
+            var hostContainerProperty = typeof(WindowsFormsHost).GetProperty("HostContainerInternal", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty);
+            if (hostContainerProperty?.GetValue(this, null) is IDisposable hostContainer)
             {
-                disposableHostProperty.Dispose();
+                hostContainer.Dispose();
             }
 
             // Skips a child that is already disposed; Dispose below runs regardless.
