@@ -121,7 +121,7 @@ public class ConnectionTests
 
         Assert.Null(item.Connection);
         Assert.Equal(ConnectionStatus.Disconnected, item.ConnectionStatus);
-        await app.Get<IConnectionService>().ExitDiconnect(item);
+        await app.Get<IConnectionService>().ExitDisconnect(item);
         Assert.DoesNotContain("Logout", await History(app, firm));
     }
 

@@ -10,7 +10,7 @@ internal abstract class cmdNetworkBaseAsync : cmdBaseAsync
 {
     protected cmdNetworkBaseAsync()
     {
-        NetworkService.NetworkAvailibilityChanged += RaiseCanExecuteChanged;
+        NetworkService.NetworkAvailabilityChanged += RaiseCanExecuteChanged;
     }
 
     public override bool CanExecute(object? parameter)

@@ -76,7 +76,7 @@ public class TaltatiaWebView2 : WebView2
         this.CoreWebView2.Settings.AreDevToolsEnabled = options?.Value.EnableWebViewDevTools ?? false;
         this.CoreWebView2.Settings.AreDefaultContextMenusEnabled = options?.Value.EnableWebViewDevTools ?? false;
     }
-    public async Task Naviagte(string ipAddress)
+    public async Task Navigate(string ipAddress)
     {
         await this.EnsureCoreWebView2Async();
         this.CoreWebView2.Navigate(ipAddress);

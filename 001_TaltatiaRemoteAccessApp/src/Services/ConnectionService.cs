@@ -147,7 +147,7 @@ namespace Taltatia.RemoteAccess.App.Services
                 connectionNavigationStore.ConnectionItems.CopyTo(items, 0);
                 foreach(vmConnectionItem item in items)
                 {
-                    await ExitDiconnect(item);
+                    await ExitDisconnect(item);
                 }
 
                 // Pop-outs are copied for the same reason and each window is closed after its
@@ -156,7 +156,7 @@ namespace Taltatia.RemoteAccess.App.Services
                 connectionNavigationStore.PoppedOutConnections.CopyTo(popouts, 0);
                 foreach (vmWindow<vmConnectionItem> window in popouts)
                 {
-                    await ExitDiconnect(window.DisplayContent);
+                    await ExitDisconnect(window.DisplayContent);
                     window.Close(true);
                 }
 
@@ -186,7 +186,7 @@ namespace Taltatia.RemoteAccess.App.Services
         /// Logs the session out on exit. The status handler is detached first so the Disconnecting
         /// event does not send a second logout.
         /// </summary>
-        public async Task ExitDiconnect(vmConnectionItem connectionItem)
+        public async Task ExitDisconnect(vmConnectionItem connectionItem)
         {
             if (connectionItem.Connection is null)
             {

@@ -14,7 +14,7 @@ namespace Taltatia.RemoteAccess.App.Services
         /// asks him to disconnect. Otherwise fires invalidation event to close connection instance.
         /// </summary>
         /// <param name="connectionItem">connection instance</param>
-        Task ExitDiconnect(vmConnectionItem connectionItem);
+        Task ExitDisconnect(vmConnectionItem connectionItem);
 
         /// <summary>
         /// Asks connection instance to close given popout window.

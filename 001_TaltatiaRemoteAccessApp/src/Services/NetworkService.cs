@@ -14,7 +14,7 @@ internal class NetworkService : INetworkService
     /// Static, so every NetworkService instance and subscriber shares one availability flag. The
     /// event fires only when the value really changes.
     /// </summary>
-    public static event Action? NetworkAvailibilityChanged;
+    public static event Action? NetworkAvailabilityChanged;
 
     public static bool IsNetworkAvailable
     {
@@ -25,7 +25,7 @@ internal class NetworkService : INetworkService
                 return;
 
             isNetworkAvailable = value;
-            NetworkAvailibilityChanged?.Invoke();
+            NetworkAvailabilityChanged?.Invoke();
         }
     }
 
@@ -35,7 +35,7 @@ internal class NetworkService : INetworkService
     private readonly string checkAddress;
     private cmdNotificationCancel cancelCommand;
     private const int CHECK_DELAY = 5000;
-    private vmNotification? notifiaction;
+    private vmNotification? notification;
     private CancellationTokenSource? cts;
 
     public NetworkService(INotificationService notificationService, cmdNotificationCancel cancelCommand, IConfiguration configuration)
@@ -44,17 +44,17 @@ internal class NetworkService : INetworkService
         // The address pinged to tell whether the internet is there.
         this.checkAddress = configuration.GetValue("NetworkCheckAddress", "8.8.8.8")!;
         this.cancelCommand = cancelCommand;
-        NetworkAvailibilityChanged += OnNetworkAvailibilityChanged;
+        NetworkAvailabilityChanged += OnNetworkAvailabilityChanged;
     }
 
-    private void OnNetworkAvailibilityChanged()
+    private void OnNetworkAvailabilityChanged()
     {
         if(IsNetworkAvailable)
         {
-            if (notifiaction is not null)
+            if (notification is not null)
             {
-                notificationService.Close(notifiaction);
-                notifiaction = null;
+                notificationService.Close(notification);
+                notification = null;
             }
 
             cts?.Dispose();
@@ -92,10 +92,10 @@ internal class NetworkService : INetworkService
 
                     if(status)
                     {
-                        if (notifiaction is not null)
+                        if (notification is not null)
                         {
-                            notificationService.Close(notifiaction);
-                            notifiaction = null;
+                            notificationService.Close(notification);
+                            notification = null;
                         }
 
                         IsNetworkAvailable = true;
@@ -108,15 +108,15 @@ internal class NetworkService : INetworkService
                 status = false;
             }
 
-            if (notifiaction is null)
+            if (notification is null)
             {
                 if(canBeCanceled)
                 {
-                    notifiaction = notificationService.ShowWithAction(Resources.Localization.notification_internetNotAvailable, NotificationType.WARNING, false, cancelCommand, Resources.Localization.btn_cancelAction);
+                    notification = notificationService.ShowWithAction(Resources.Localization.notification_internetNotAvailable, NotificationType.WARNING, false, cancelCommand, Resources.Localization.btn_cancelAction);
                 }
                 else
                 {
-                    notifiaction = notificationService.Show(Resources.Localization.notification_internetNotAvailable, NotificationType.WARNING, false);
+                    notification = notificationService.Show(Resources.Localization.notification_internetNotAvailable, NotificationType.WARNING, false);
                 }
             }
 
@@ -146,20 +146,20 @@ internal class NetworkService : INetworkService
     public int TestServers(List<ServerAddress> servers)
     {
         var serverTasks = servers.Select(s => Task.Run(() => CheckConnection(s.Host, s.Port))).ToArray();
-        var availibilityTasks = serverTasks;
+        var availabilityTasks = serverTasks;
 
-        while (availibilityTasks.Length > 0)
+        while (availabilityTasks.Length > 0)
         {
-            var finishedTaskIndex = Task.WaitAny(availibilityTasks);
+            var finishedTaskIndex = Task.WaitAny(availabilityTasks);
 
             // A finished but failed check is dropped, and WaitAny goes on over the rest. IndexOf
             // on serverTasks maps the result back to the caller's order.
-            if (availibilityTasks[finishedTaskIndex].Result)
-                return Array.IndexOf(serverTasks, availibilityTasks[finishedTaskIndex]);
+            if (availabilityTasks[finishedTaskIndex].Result)
+                return Array.IndexOf(serverTasks, availabilityTasks[finishedTaskIndex]);
 
-            var remainingTasks = availibilityTasks.ToList();
+            var remainingTasks = availabilityTasks.ToList();
             remainingTasks.RemoveAt(finishedTaskIndex);
-            availibilityTasks = remainingTasks.ToArray();
+            availabilityTasks = remainingTasks.ToArray();
         }
 
         return -1;

@@ -27,7 +27,7 @@ internal class ApplicationInfoStore : StoreBase
     /// <summary>
     /// Defaults to true, so Windows sign-in is assumed until a caller sets otherwise.
     /// </summary>
-    private bool intergrated = true;
+    private bool integrated = true;
 
     private string username = string.Empty;
 
@@ -65,10 +65,10 @@ internal class ApplicationInfoStore : StoreBase
 
     public bool Integrated
     {
-        get => intergrated;
+        get => integrated;
         set
         {
-            intergrated = value;
+            integrated = value;
             OnPropertyChanged(nameof (Integrated));
         }
     }

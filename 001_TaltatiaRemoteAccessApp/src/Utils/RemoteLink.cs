@@ -293,7 +293,7 @@ namespace Taltatia.RemoteAccess.App.Utils
                 return memoryMappedFileStatus.Request;
             }
 
-            EventWaitHandle? waitHandleCallbacK = null;
+            EventWaitHandle? waitHandleCallback = null;
             List<EventWaitHandle>? waitHandles = null;
             memoryMappedFileStatus status = memoryMappedFileStatus.Request;
 
@@ -301,10 +301,10 @@ namespace Taltatia.RemoteAccess.App.Utils
             {
                 // prepare callback
 
-                waitHandleCallbacK = new EventWaitHandle(false, EventResetMode.ManualReset, memoryWakeUpCallbackName);
+                waitHandleCallback = new EventWaitHandle(false, EventResetMode.ManualReset, memoryWakeUpCallbackName);
                 // Cleared first so a signal left over from an earlier round is not read as this
                 // round's answer.
-                waitHandleCallbacK.Reset();
+                waitHandleCallback.Reset();
 
                 List<string> suffixes = new() { "kra" };
                 TaltatiaTcpShared.Info("RemoteLink: wakeUp suffixes.Count {0}", suffixes.Count);
@@ -326,7 +326,7 @@ namespace Taltatia.RemoteAccess.App.Utils
                         waitHandles.Add(waitHandle);
                         // A short 20 ms wait catches a listener that answers at once. Otherwise
                         // the longer wait below applies.
-                        var waitDone = waitHandleCallbacK.WaitOne(wakeUpDelayMS);
+                        var waitDone = waitHandleCallback.WaitOne(wakeUpDelayMS);
                         TaltatiaTcpShared.Info("RemoteLink: wakeUp delay waitDone {0}", waitDone);
                         if (waitDone)
                         {
@@ -344,7 +344,7 @@ namespace Taltatia.RemoteAccess.App.Utils
 
                 // Up to 300 ms more. The status is read whether or not the callback came, because
                 // a busy listener writes Wait without setting it.
-                var waitDoneAll = waitHandleCallbacK.WaitOne(maxWakeUpTimeMS);
+                var waitDoneAll = waitHandleCallback.WaitOne(maxWakeUpTimeMS);
                 TaltatiaTcpShared.Info("RemoteLink: wakeUp waitDoneAll {0}", waitDoneAll);
 
                 status = readProcessed();
@@ -385,10 +385,10 @@ namespace Taltatia.RemoteAccess.App.Utils
             }
             finally
             {
-                if (waitHandleCallbacK != null)
+                if (waitHandleCallback != null)
                 {
-                    waitHandleCallbacK.Reset();
-                    waitHandleCallbacK.Dispose();
+                    waitHandleCallback.Reset();
+                    waitHandleCallback.Dispose();
                 }
 
                 if (waitHandles != null)

@@ -77,7 +77,7 @@ internal class vmFilter : vmBase
 		ApplicationInfoStore = applicationInfoStore;
 		// Raises IsLocked again on network changes because its getter depends on NetworkService,
 		// not only on the stored flag.
-		NetworkService.NetworkAvailibilityChanged += OnNetworkAvailibilityChanged;
+		NetworkService.NetworkAvailabilityChanged += OnNetworkAvailabilityChanged;
 
 		Options = options;
 
@@ -96,7 +96,7 @@ internal class vmFilter : vmBase
 		}) { Enabled = true };
 	}
 
-	private void OnNetworkAvailibilityChanged()
+	private void OnNetworkAvailabilityChanged()
 	{
 		OnPropertyChanged(nameof(IsLocked));
 	}

@@ -44,15 +44,15 @@ namespace Taltatia.RemoteAccess.App.ViewModels
         /// <summary>
         /// Starts sorted on column index 1.
         /// </summary>
-        private int sortedCollumnIndex = 1;
-        public int SortedCollumnIndex
+        private int sortedColumnIndex = 1;
+        public int SortedColumnIndex
 
         {
-            get => sortedCollumnIndex;
+            get => sortedColumnIndex;
             set
             {
-                sortedCollumnIndex = value;
-                OnPropertyChanged(nameof(SortedCollumnIndex));
+                sortedColumnIndex = value;
+                OnPropertyChanged(nameof(SortedColumnIndex));
             }
         }
 

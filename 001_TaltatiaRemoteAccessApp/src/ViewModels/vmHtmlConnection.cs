@@ -64,7 +64,7 @@ internal class vmHtmlConnection : vmBase, IConnection, ICanBeReloaded
         // The field is set directly, so the Connecting state raises no change notification or
         // event.
         connectionStatus = ConnectionStatus.Connecting;
-        await webView.Naviagte(FirmConnection.IpAddress);
+        await webView.Navigate(FirmConnection.IpAddress);
         ConnectionStatus = ConnectionStatus.Connected;
     }
 

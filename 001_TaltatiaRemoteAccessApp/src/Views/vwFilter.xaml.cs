@@ -46,21 +46,21 @@ namespace Taltatia.RemoteAccess.App.Views
 
             double mainContentWidth = Application.Current.MainWindow.ActualWidth;
 
-            FilterCollumn.MinWidth = GRID_SPLITTER_WIDTH;
+            FilterColumn.MinWidth = GRID_SPLITTER_WIDTH;
             // Keeps room beside the filter; for example, a 1000 wide window caps the filter column
             // at 932.
-            FilterCollumn.MaxWidth = mainContentWidth - FILTER_MARGIN;
+            FilterColumn.MaxWidth = mainContentWidth - FILTER_MARGIN;
 
             double filterWidth = options.Value.FilterWidth;
             // A width saved on a wider window is clamped so the column does not push past the
             // window.
-            if (filterWidth > FilterCollumn.MaxWidth)
+            if (filterWidth > FilterColumn.MaxWidth)
             {
-                filterWidth = FilterCollumn.MaxWidth;
+                filterWidth = FilterColumn.MaxWidth;
             }
 
             OverlayControl.Width = mainContentWidth - OVERLAYCONTROL_MARGIN;
-            FilterCollumn.Width = new GridLength(filterWidth);
+            FilterColumn.Width = new GridLength(filterWidth);
         }
 
         private void OnMainWindowSizeChanged(object sender, SizeChangedEventArgs e)
@@ -72,7 +72,7 @@ namespace Taltatia.RemoteAccess.App.Views
             }
 
             // Lowers the limit only; a current width above it is left to the Grid to clamp.
-            FilterCollumn.MaxWidth = e.NewSize.Width - FILTER_MARGIN;
+            FilterColumn.MaxWidth = e.NewSize.Width - FILTER_MARGIN;
             OverlayControl.Width = e.NewSize.Width - OVERLAYCONTROL_MARGIN;
         }
 
@@ -86,7 +86,7 @@ namespace Taltatia.RemoteAccess.App.Views
             }
 
             // Saves the dragged width only when the splitter is released, not on every move.
-            options?.Update(o => o.FilterWidth = FilterCollumn.ActualWidth);
+            options?.Update(o => o.FilterWidth = FilterColumn.ActualWidth);
         }
     }
 }

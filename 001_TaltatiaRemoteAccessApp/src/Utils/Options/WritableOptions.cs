@@ -65,15 +65,15 @@ namespace Taltatia.RemoteAccess.App.Utils.Options
         {
             // filePath is relative to the content root; the same combined path is used for
             // creating, reading and writing the file.
-            var phisicalPath = Path.Combine(environment.ContentRootPath, filePath);
-            if (!File.Exists(phisicalPath))
+            var physicalPath = Path.Combine(environment.ContentRootPath, filePath);
+            if (!File.Exists(physicalPath))
             {
                 // File does not exist, create it from the default file, if provided
                 if (fileDefaultPath != null)
                 {
                     // File.Copy throws if the default file is missing, and Update stops there
                     // without writing anything.
-                    File.Copy(Path.Combine(environment.ContentRootPath, fileDefaultPath), phisicalPath);
+                    File.Copy(Path.Combine(environment.ContentRootPath, fileDefaultPath), physicalPath);
                 }
                 else
                 {
@@ -83,10 +83,10 @@ namespace Taltatia.RemoteAccess.App.Utils.Options
                     // when sectionName is "Connections" and T serialises to {...}.
                     var myString =
                             $"{{\"{sectionName}\" : {section}}}";
-                    File.WriteAllText(phisicalPath, myString);
+                    File.WriteAllText(physicalPath, myString);
                 }
             }
-            var jsonText = File.ReadAllText(phisicalPath);
+            var jsonText = File.ReadAllText(physicalPath);
 
             // A file whose content is the JSON literal null deserialises to null and is rejected
             // here, before any change is applied.
@@ -115,7 +115,7 @@ namespace Taltatia.RemoteAccess.App.Utils.Options
             // Only this section is replaced; every other top-level property of the document is
             // written back as read.
             document[sectionName] = JObject.Parse(JsonConvert.SerializeObject(sectionObject));
-            File.WriteAllText(phisicalPath, JsonConvert.SerializeObject(document, Formatting.Indented));
+            File.WriteAllText(physicalPath, JsonConvert.SerializeObject(document, Formatting.Indented));
             // Reloading makes the monitor raise OnChange, which in turn raises OptionsChanged on
             // the dispatcher.
             configuration.Reload();

@@ -8,7 +8,7 @@ namespace Taltatia.RemoteAccess.App.Utils.StyleSelectors
     internal class DataGridRowStyleSelector : StyleSelector
     {
         public Style BaseStyle { get; set; }
-        public Style ConnectionDeafultStyle { get; set; }
+        public Style ConnectionDefaultStyle { get; set; }
 
         public override Style SelectStyle(object? item, DependencyObject container)
         {
@@ -25,12 +25,12 @@ namespace Taltatia.RemoteAccess.App.Utils.StyleSelectors
 
             // ConnectionDeafultStyle is checked only once a vmFirmConnection row is met, so grids
             // without such rows work without it.
-            if (ConnectionDeafultStyle == null)
+            if (ConnectionDefaultStyle == null)
             {
-                throw new ArgumentException("DataGridRowStyleSelector has to be defined with ConnectionDeafultStyle");
+                throw new ArgumentException("DataGridRowStyleSelector has to be defined with ConnectionDefaultStyle");
             }
 
-            return netItem.DefaultType == ConnectionDefault.NO ? BaseStyle : ConnectionDeafultStyle;
+            return netItem.DefaultType == ConnectionDefault.NO ? BaseStyle : ConnectionDefaultStyle;
         }
     }
 }
