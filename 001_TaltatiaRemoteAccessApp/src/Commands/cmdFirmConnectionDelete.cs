@@ -37,14 +37,14 @@ namespace Taltatia.RemoteAccess.App.Commands
         /// <inheritdoc/>
         public override async Task ExecuteAsync(object parameter)
         {
-            if (!(parameter is vmFirmConnection vmFirmConnection))
+            if (!(parameter is vmFirmConnection firmConnection))
             {
                 throw new ArgumentException($"{nameof(cmdFirmConnectionDelete)} requires CommandParameter of type {nameof(vmFirmConnection)}", nameof(parameter));
             }
 
             // The confirmation text is formatted with the connection's Id then Name, so the
             // resource string's placeholders must keep that order.
-            if (!await this.messageService.OpenAsync(String.Format(Localization.dialog_connection_delete, vmFirmConnection.Id, vmFirmConnection.Name), MessageType.CONFIRM))
+            if (!await this.messageService.OpenAsync(String.Format(Localization.dialog_connection_delete, firmConnection.Id, firmConnection.Name), MessageType.CONFIRM))
             {
                 return;
             }
@@ -52,7 +52,7 @@ namespace Taltatia.RemoteAccess.App.Commands
             {
                 // The owning firm is taken from the connection itself rather than from a separate
                 // parameter.
-                await firmService.DeleteConnection(vmFirmConnection.Firm, vmFirmConnection);
+                await firmService.DeleteConnection(firmConnection.Firm, firmConnection);
             }
             catch (Exception ex) when(ex is not TaskCanceledException)
             {

@@ -58,7 +58,7 @@ namespace Taltatia.RemoteAccess.App.Commands
 
             // Reads the filter of the currently selected connection item; its AssistanceNumber
             // value is passed to the detail load below.
-            vmFilter vmFilter = connectionNavigationStore.SelectedConnectionItem.Filter;
+            vmFilter filter = connectionNavigationStore.SelectedConnectionItem.Filter;
 
             // IsEditing is set before any await and must be reset on every exit path; each early
             // return below clears it and raises CanExecuteChanged.
@@ -70,7 +70,7 @@ namespace Taltatia.RemoteAccess.App.Commands
             {
                 // Details are loaded into the existing connection view model before the edit copy
                 // is built from it, so the editor shows current server data.
-                await firmService.LoadConnectionDetail(  firmConnection.Firm, firmConnection, Status.ConnectionChange, vmFilter.AssistanceNumber.Value);
+                await firmService.LoadConnectionDetail(  firmConnection.Firm, firmConnection, Status.ConnectionChange, filter.AssistanceNumber.Value);
             }
             catch (TaskCanceledException)
             {

@@ -30,16 +30,16 @@ namespace Taltatia.RemoteAccess.App.Commands
         /// <inheritdoc/>
         public override void Execute(object parameter)
         {
-            if (!(parameter is vmFirm vmFirm))
+            if (!(parameter is vmFirm firm))
             {
                 throw new ArgumentException($"{nameof(cmdFirmShowHistory)} requires CommandParameter of type {nameof(vmFirm)}", nameof(parameter));
             }
             
-            var title = $"{vmFirm.Name} - {Localization.loggedUsers}";
+            var title = $"{firm.Name} - {Localization.loggedUsers}";
             // The window gets a copy of LoggedUsers so a later refresh does not change a list
             // already on screen; the returned task is discarded, so Execute does not wait for the
             // window and its failures are not observed here.
-            _ = displayService.OpenWindowAsync(vmFirm.LoggedUsers.CreateCopy(), title);            
+            _ = displayService.OpenWindowAsync(firm.LoggedUsers.CreateCopy(), title);            
         }
     }
 }

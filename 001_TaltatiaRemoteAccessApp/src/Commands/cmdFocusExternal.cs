@@ -13,11 +13,11 @@ namespace Taltatia.RemoteAccess.App.Commands
         {
             // No CanExecute override exists here, so a wrong parameter type is only caught at
             // execution by this throw.
-            if (!(parameter is vmExeExternalConnection vmExeExternalConnection))
+            if (!(parameter is vmExeExternalConnection connection))
             {
                 throw new ArgumentException($"{nameof(cmdFocusExternal)} requires CommandParameter of type {nameof(vmExeExternalConnection)}", nameof(parameter));
             }
-            vmExeExternalConnection.Focus();
+            connection.Focus();
         }
     }
 }

@@ -14,7 +14,7 @@ internal class cmdWindowMaximize : cmdBase
         {
             null => Application.Current.MainWindow,
             IPopoutWindow popoutWindow => popoutWindow.Window,
-            _ => throw new ArgumentException($"{nameof(cmdWindowMinimize)} requires CommandParameter of type {nameof(IPopoutWindow)} or no parameter", nameof(parameter)),
+            _ => throw new ArgumentException($"{nameof(cmdWindowMaximize)} requires CommandParameter of type {nameof(IPopoutWindow)} or no parameter", nameof(parameter)),
         };
 
         // Only Normal becomes Maximized; Maximized and Minimized both go back to Normal.

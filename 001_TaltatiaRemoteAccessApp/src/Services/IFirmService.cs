@@ -72,6 +72,6 @@ namespace Taltatia.RemoteAccess.App.Services
         /// <exception cref="KraException">
         /// Thrown when neither aliteoId or idTa is provided.
         /// </exception>
-        public Task<(string firmId, string name)> GetFirmById(string aliteoId = null, string idTa = null);
+        public Task<(string firmId, string aliteoId)> GetFirmById(string aliteoId = null, string idTa = null);
     }
 }

@@ -120,8 +120,8 @@ namespace Taltatia.RemoteAccess.App.Services
 
 			WindowsIdentity currentUser = WindowsIdentity.GetCurrent();
 			string UserName = currentUser.Name;
-			TaltatiaCrypt.GetIdentityInfo(currentUser, out string SID, out string PWD);
-			var securityIdentifier = GetSecurityIdentifier(SID, PWD);
+			TaltatiaCrypt.GetIdentityInfo(currentUser, out string dtsql, out string pwd);
+			var securityIdentifier = GetSecurityIdentifier(dtsql, pwd);
 			KswUserRequest request = new()
 			{
 				id_kswxxx = applicationInfoStore.Integrated ? "" : applicationInfoStore.Username,

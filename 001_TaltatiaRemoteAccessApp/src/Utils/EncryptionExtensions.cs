@@ -53,11 +53,11 @@ namespace Taltatia.RemoteAccess.App.Utils
             {
                 return str;
             }
-            using (var RSA = new RSACryptoServiceProvider())
+            using (var rsa = new RSACryptoServiceProvider())
             {
                 var pubKey = FromHex(publicKey);
-                RSA.ImportCspBlob(pubKey);
-                var keySize = RSA.ExportParameters(false).Modulus?.Length ?? throw new ApplicationException("Modulus in RSA parameters is null");
+                rsa.ImportCspBlob(pubKey);
+                var keySize = rsa.ExportParameters(false).Modulus?.Length ?? throw new ApplicationException("Modulus in RSA parameters is null");
                 int maxPayloadBytes = keySize - 11;
 
                 string salt = firmId;
@@ -69,7 +69,7 @@ namespace Taltatia.RemoteAccess.App.Utils
                 byte[] encryptedBytes;
                 if (payloadBytes.Length <= maxPayloadBytes)
                 {
-                    encryptedBytes = RSA.Encrypt(bytesToEncrypt, RSAEncryptionPadding.Pkcs1);
+                    encryptedBytes = rsa.Encrypt(bytesToEncrypt, RSAEncryptionPadding.Pkcs1);
                     encryptedBytes = encryptedBytes.Reverse().ToArray();
                     return "RSA:" + Convert.ToBase64String(encryptedBytes);
                 }
@@ -79,18 +79,18 @@ namespace Taltatia.RemoteAccess.App.Utils
                 {
                     if (payloadBytes.Length > maxPayloadBytes)
                     {
-                        byte[] x = new byte[des.KeySize / 8];
+                        byte[] tripleDesKey = new byte[des.KeySize / 8];
                         using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
                         {
-                            rng.GetBytes(x);
-                            bytesToEncrypt = x;
-                            des.Key = x;
+                            rng.GetBytes(tripleDesKey);
+                            bytesToEncrypt = tripleDesKey;
+                            des.Key = tripleDesKey;
                             des.Mode = CipherMode.ECB;
                             des.Padding = PaddingMode.PKCS7;
                         }
                     }
 
-                    encryptedBytes = RSA.Encrypt(bytesToEncrypt, RSAEncryptionPadding.Pkcs1);
+                    encryptedBytes = rsa.Encrypt(bytesToEncrypt, RSAEncryptionPadding.Pkcs1);
                     encryptedBytes = encryptedBytes.Reverse().ToArray();
 
                     if (payloadBytes.Length > maxPayloadBytes)

@@ -477,11 +477,11 @@ namespace Taltatia.RemoteAccess.App.Utils
                         int pos = 4;
                         // Data longer than 64 KiB minus the 4 header bytes makes GetBytes throw
                         // ArgumentException, and the method returns false.
-                        var s = Encoding.UTF8.GetBytes(data, 0, data.Length, xferBuff, pos);
+                        var byteCount = Encoding.UTF8.GetBytes(data, 0, data.Length, xferBuff, pos);
 
                         // back array size to buffer ("canal" to 255)
-                        xferBuff[2] = (byte)(s % 255);
-                        xferBuff[3] = (byte)(s / 255);
+                        xferBuff[2] = (byte)(byteCount % 255);
+                        xferBuff[3] = (byte)(byteCount / 255);
 
                         // Write buffer to MappedViewAccessor at position 0.
                         memoryMappedFileWriter!.WriteArray(0, xferBuff, 0, xferBuff.Length);

@@ -67,7 +67,7 @@ public partial class vwFirm
     }
 
     /// <summary>
-    /// <see cref="noticeDataGrid"/> should be disposed.
+    /// <see cref="noticeWebView"/> should be disposed.
     /// </summary>
     /// <param name="sender">Sender.</param>
     /// <param name="e">Args.</param>
@@ -76,6 +76,6 @@ public partial class vwFirm
         // The window's closing is the only point at which this view disposes the notice grid; a
         // closing that is cancelled (MainWindow asks first) keeps it for the next firm shown.
         if (e.Cancel) return;
-        noticeDataGrid.Dispose();
+        noticeWebView.Dispose();
     }
 }

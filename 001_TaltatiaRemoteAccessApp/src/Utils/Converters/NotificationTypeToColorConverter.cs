@@ -21,7 +21,7 @@ namespace Taltatia.RemoteAccess.App.Utils.Converters
             }
             else
             {
-                throw new ArgumentException($"Internal error: Value has to be of type {typeof(DialogType).Name}", nameof(value));
+                throw new ArgumentException($"Internal error: Value has to be of type {typeof(NotificationType).Name}", nameof(value));
             }
 
             var type = parameter as string;

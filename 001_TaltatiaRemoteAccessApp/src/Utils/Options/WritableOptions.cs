@@ -81,9 +81,9 @@ namespace Taltatia.RemoteAccess.App.Utils.Options
                     var section = JsonConvert.SerializeObject(new T());
                     // Builds a document holding only this section, e.g. {"Connections" : {...}}
                     // when sectionName is "Connections" and T serialises to {...}.
-                    var myString =
+                    var initialJson =
                             $"{{\"{sectionName}\" : {section}}}";
-                    File.WriteAllText(physicalPath, myString);
+                    File.WriteAllText(physicalPath, initialJson);
                 }
             }
             var jsonText = File.ReadAllText(physicalPath);

@@ -18,7 +18,7 @@ namespace Taltatia.RemoteAccess.App.Utils.StyleSelectors
                 throw new ArgumentException("DataGridRowStyleSelector has to be defined with BaseStyle");
             }
 
-            if (item is not vmFirmConnection netItem)
+            if (item is not vmFirmConnection firmConnection)
             {
                 return BaseStyle;
             }
@@ -30,7 +30,7 @@ namespace Taltatia.RemoteAccess.App.Utils.StyleSelectors
                 throw new ArgumentException("DataGridRowStyleSelector has to be defined with ConnectionDefaultStyle");
             }
 
-            return netItem.DefaultType == ConnectionDefault.NO ? BaseStyle : ConnectionDefaultStyle;
+            return firmConnection.DefaultType == ConnectionDefault.NO ? BaseStyle : ConnectionDefaultStyle;
         }
     }
 }

@@ -19,20 +19,20 @@ namespace Taltatia.RemoteAccess.App.Utils.TemplateSelectors
             }
 
             // Any non-null item other than vmFirmConnection throws.
-            if (item is not vmFirmConnection netItem)
+            if (item is not vmFirmConnection firmConnection)
             {
-                throw new ArgumentException("ExternalNoteTemplateSelector requires a string value");
+                throw new ArgumentException("ExternalNoteTemplateSelector requires a vmFirmConnection value");
             }
 
             // A line break forces the show-more template whatever the length.
-            if (netItem.ExternalNotice.Contains('\n'))
+            if (firmConnection.ExternalNotice.Contains('\n'))
             {
                 return ShowMoreTemplate;
             }
 
             // The limit is inclusive: with MaxCharacterCount 100, a 100-character note keeps the
             // default and a 101-character note switches.
-            return netItem.ExternalNotice.Length <= MaxCharacterCount ? DefaultTemplate : ShowMoreTemplate;
+            return firmConnection.ExternalNotice.Length <= MaxCharacterCount ? DefaultTemplate : ShowMoreTemplate;
         }
     }
 }
