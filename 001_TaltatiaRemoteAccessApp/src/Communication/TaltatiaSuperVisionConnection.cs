@@ -302,7 +302,6 @@ public class TaltatiaSuperVisionConnection : IDisposable
     private void correctConnectionThreadBody()
     {
         ServerAddress serverAddress = null;
-        var addressInfo = "\r\n";
         var addressCount = 0;
         bool correctionDone = false;
         try
@@ -324,7 +323,6 @@ public class TaltatiaSuperVisionConnection : IDisposable
                         {
                             correctionDone = true;
                             serverAddress = server;
-                            addressInfo += "\r\n" + server.ToString();
                             addressCount++;
                             break;
                         }
@@ -372,8 +370,6 @@ public class TaltatiaSuperVisionConnection : IDisposable
             }
             break;
         }
-        if (!ok)
-            return false;
         return ok;
     }
 

@@ -23,7 +23,7 @@ public class TaltatiaSuperVisionTcpClient : TaltatiaTcpClientContractBase<ITalta
         string err;
         // The -1 argument is passed straight to the array factory.
         var byteData = TaltatiaByteArray.GetTaltatiaByteArray(-1);
-        if ((err = byteData.WriteVarInt(1)) != null)
+        if ((err = byteData.WriteVarInt((int)TaltatiaSuperVisionTcpContractMethodsEnum.ProcessCommunicationWithResponse)) != null)
             throw new ApplicationException("ProcessCommunicationWithResponse WriteEnum failed\r\n--\r\n" + err);
         if ((err = byteData.WriteTaltatiaByteArraySerializable(commData)) != null)
             throw new ApplicationException("ProcessCommunicationWithResponse WriteTaltatiaByteArraySerializable failed\r\n--\r\n" + err);

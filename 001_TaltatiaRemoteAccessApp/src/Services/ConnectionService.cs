@@ -10,7 +10,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
-using Exec = System.Windows.Application;
 using Status = Taltatia.RemoteAccess.App.Status;
 
 namespace Taltatia.RemoteAccess.App.Services
@@ -350,8 +349,8 @@ namespace Taltatia.RemoteAccess.App.Services
                     // The TALTATIA type runs in-app or as an external program depending on the
                     // TaltatiaInternal option.
                     connection = options.Value.TaltatiaInternal
-                        ? connection = connectionFactory.CreateExeInternalConnection(connectionItem, firmConnection)
-                        : connection = connectionFactory.CreateExeExternalConnection(connectionItem, firmConnection);
+                        ? connectionFactory.CreateExeInternalConnection(connectionItem, firmConnection)
+                        : connectionFactory.CreateExeExternalConnection(connectionItem, firmConnection);
                     break;
                 case ConnectionType.RDP:
                     connection = connectionFactory.CreateRdpConnection(connectionItem, firmConnection);
@@ -390,7 +389,7 @@ namespace Taltatia.RemoteAccess.App.Services
 
         private static void FocusMainWindow()
         {
-            Exec.Current.MainWindow.Focus();
+            Application.Current.MainWindow.Focus();
         }
 
         //------------------

@@ -67,7 +67,7 @@ namespace Taltatia.RemoteAccess.App.Services
                     Name = e.SelectSingleNode("nazev")?.FirstChild?.Value ?? string.Empty,
                     ExternalNotice = e.SelectSingleNode("externi_pozn")?.FirstChild?.Value ?? string.Empty,
                     Reason = e.AttributeIntData("duvod", 0) == 1,
-                    DefaultType = (ConnectionDefault) e.AttributeIntData("vychozi_prip", 0)
+                    DefaultType = (ConnectionDefault) e.AttributeIntData("vychozi_prip", (int) ConnectionDefault.NO)
                 });
         }
 
@@ -114,7 +114,7 @@ namespace Taltatia.RemoteAccess.App.Services
             // The password string is read into a plain string first and then wrapped in a
             // SecureString for the model.
             string password = responseData.AttributeData("heslo", "");
-            var result = new FirmConnectionDetailModel
+            return new FirmConnectionDetailModel
             {
                 ConnectionType = (ConnectionType) responseData.AttributeIntData("typ", (int) ConnectionType.RDP),
                 IpAddress     = responseData.AttributeData("ip", ""),
@@ -131,8 +131,6 @@ namespace Taltatia.RemoteAccess.App.Services
                 Text            = responseData.SelectSingleNode("txt")?.FirstChild?.Value ?? string.Empty,
                 NDA             = false
             };
-
-            return result;
         }
 
         public async Task<(string firmId, string aliteoId)> GetFirmIdByIdAsync(string aliteoId, string idTa)
@@ -244,7 +242,7 @@ namespace Taltatia.RemoteAccess.App.Services
         {
             return CreateRequest(
                 "LoggedUsersHistory",
-                attributes: new[] { ("FirmID", firmId.ToString()) }
+                attributes: new[] { ("FirmID", firmId) }
             );
         }
 

@@ -30,12 +30,11 @@ namespace Taltatia.RemoteAccess.App.Utils
             var localizationKey = char.ToLower(enumName[0]) + enumName[1..];
             var enumValue = value.ToString();
             var key = localizationKey + "_" + enumValue;
-            var rawDisplayName = Localization.ResourceManager.GetString(key, Localization.Culture);
-            if (rawDisplayName == null)
+            var displayName = Localization.ResourceManager.GetString(key, Localization.Culture);
+            if (displayName == null)
             {
-                rawDisplayName = "localization error:" + value;
+                displayName = "localization error:" + value;
             }
-            var displayName = rawDisplayName;
             displayNameCache.Add(fullIndex, displayName);
             return displayName;
         }
@@ -45,7 +44,7 @@ namespace Taltatia.RemoteAccess.App.Utils
             {
                 throw new ArgumentException("Internal error: t must be an enum.");
             }
-            return Enum.GetValues(t).Cast<Enum>().Select(e => new Tuple<object, string>(e, e.DisplayName())).AsEnumerable();
+            return Enum.GetValues(t).Cast<Enum>().Select(e => new Tuple<object, string>(e, e.DisplayName()));
         }
     }
 }

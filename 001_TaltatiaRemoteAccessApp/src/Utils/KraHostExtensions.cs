@@ -352,11 +352,11 @@ internal static class KraHostExtensions
 
         // Options are written back to config.json, with the shipped version-folder copy given as
         // the default path. Favourites have no default file.
-        services.ConfigureWritable<KraOptions>(optionsPath, defaultOptionsPath, configuration.GetSection("Options"));
-        services.ConfigureWritable<Favourites>(favouritesPath, null, configuration.GetSection("Favourites"));
+        services.ConfigureWritable<KraOptions>(optionsPath, defaultOptionsPath, configuration.GetSection(KraOptions.SectionName));
+        services.ConfigureWritable<Favourites>(favouritesPath, null, configuration.GetSection(Favourites.SectionName));
 
         // Secret options are bound read-only through plain Configure and have no writable wrapper.
-        services.Configure<KraSecretOptions>(configuration.GetSection("SecretOptions"));
+        services.Configure<KraSecretOptions>(configuration.GetSection(KraSecretOptions.SectionName));
 
         return builder;
     }

@@ -231,10 +231,9 @@ namespace Taltatia.RemoteAccess.App.Utils
                 return false;
             }
 
-            var s = "";
             // Forwards only the URL_PATH directive, rebuilt on its own.
-            s += ClientHelper.ToDirective(dataUrlPath, urlPathDirective);
-            TaltatiaTcpShared.Info("RemoteLink: TryProcess data {0}", s);
+            var request = ClientHelper.ToDirective(dataUrlPath, urlPathDirective);
+            TaltatiaTcpShared.Info("RemoteLink: TryProcess data {0}", request);
 
             // Fails fast when no running copy holds the mutex, without creating the shared file.
             if (prepareReadMMF(true))
@@ -247,7 +246,7 @@ namespace Taltatia.RemoteAccess.App.Utils
                 {
                     // Rewritten on every retry because an unanswered wakeUp marks the request
                     // Processed to withdraw it.
-                    if (!writeData(s))
+                    if (!writeData(request))
                     {
                         return false;
                     }
@@ -755,7 +754,7 @@ namespace Taltatia.RemoteAccess.App.Utils
                         memoryMappedFileStatus status = (memoryMappedFileStatus)memoryMappedFileReader!.ReadByte(1);
                         TaltatiaTcpShared.Info("RemoteLink: readData status {0}", status);
 
-                        if (ver == 1 && status != memoryMappedFileStatus.Processed)
+                        if (ver == memoryMappedFileVersion && status != memoryMappedFileStatus.Processed)
                         {
                             byte[] buffer = new byte[memoryMappedFileSize];
 

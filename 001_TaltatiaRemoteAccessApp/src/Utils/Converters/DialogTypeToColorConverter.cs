@@ -1,7 +1,7 @@
-using System.Drawing;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Media;
 
 namespace Taltatia.RemoteAccess.App.Utils.Converters
 {
