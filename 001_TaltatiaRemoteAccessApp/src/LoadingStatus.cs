@@ -7,11 +7,11 @@ namespace Taltatia.RemoteAccess.App
     /// </summary>
     enum LoadingStatus
     {
+        Loading,
+        Loaded,
         /// <summary>
         /// Empty means loading finished with nothing to show, which differs from Loading.
         /// </summary>
-        Loading,
-        Loaded,
         Empty
     }
 }

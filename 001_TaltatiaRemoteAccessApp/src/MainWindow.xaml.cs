@@ -18,7 +18,7 @@ namespace Taltatia.RemoteAccess.App
     {
         /// <summary>
         /// Right and bottom are smaller than left and top; the popout window uses the same inset on
-        /// every side except the top.
+        /// every side except the left.
         /// </summary>
         private static readonly Thickness windowFullscreenMargin = new Thickness(8, 8, 5, 5);
         private readonly IWritableOptions<KraOptions> options;

@@ -282,8 +282,8 @@ namespace Taltatia.RemoteAccess.App.Services
             // NOTE: Test connection
             try
             {
-                // The assistance number is read from the original item's filter before any
-                // reassignment, so a replacement item still carries the number the user entered.
+                // A replacement item opened above shares the selected item's filter, so it still
+                // carries the assistance number the user entered.
                 await firmService.LoadConnectionDetail(firmConnection.Firm, firmConnection, Status.Test, connectionItem.Filter.AssistanceNumber.Value);
             }
             catch (Exception ex) when (ex is not TaskCanceledException)

@@ -10,8 +10,8 @@ namespace Taltatia.RemoteAccess.App.Services
     internal interface IConnectionService
     {
         /// <summary>
-        /// Wrapper for connection instance disconnect. If connection instance status is Connected
-        /// asks him to disconnect. Otherwise fires invalidation event to close connection instance.
+        /// Wrapper for connection instance disconnect on exit: sends the Logout record, drops its
+        /// external programs and disconnects the connection instance.
         /// </summary>
         /// <param name="connectionItem">connection instance</param>
         Task ExitDisconnect(vmConnectionItem connectionItem);

@@ -64,12 +64,12 @@ namespace Taltatia.RemoteAccess.App.Services
         Task UpdateConnection(vmFirm firm, vmFirmConnectionEdit firmConnection);
 
         /// <summary>
-        /// Gets firm view model by aliteoId or idTa from KRA database server.
+        /// Gets firm id by aliteoId or idTa from KRA database server.
         /// </summary>
         /// <param name="aliteoId">aliteo Id of a firm</param>
         /// <param name="idTa">idTa of a firm</param>
-        /// <returns>Firm Id</returns>
-        /// <exception cref="KraException">
+        /// <returns>Firm Id and aliteo Id</returns>
+        /// <exception cref="ArgumentException">
         /// Thrown when neither aliteoId or idTa is provided.
         /// </exception>
         public Task<(string firmId, string aliteoId)> GetFirmById(string aliteoId = null, string idTa = null);

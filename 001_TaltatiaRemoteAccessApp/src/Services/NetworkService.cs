@@ -63,7 +63,7 @@ internal class NetworkService : INetworkService
     }
 
     /// <summary>
-    /// Setting availability to true closes the warning through OnNetworkAvailibilityChanged and
+    /// Setting availability to true closes the warning through OnNetworkAvailabilityChanged and
     /// disposes the token source.
     /// </summary>
     public void CancelNetworkTask()

@@ -168,7 +168,7 @@ namespace Taltatia.RemoteAccess.App.Services
 
         /// <summary>
         /// Throws when the server reports anything other than a case-insensitive "true" result. The
-        /// returned id is not used by the callers shown.
+        /// returned id is not used by any caller.
         /// </summary>
         private static string HandleEditFirmConnectionResponse(SuperVisionCommData response)
         {

@@ -9,7 +9,7 @@ namespace Taltatia.RemoteAccess.App.ViewModels
     internal interface IConnection
     {
         /// <summary>
-        /// TaskBase used for connecting (start connecting and wait until it ends)
+        /// Task used for connecting (start connecting and wait until it ends)
         /// </summary>
         Task Connect();
 

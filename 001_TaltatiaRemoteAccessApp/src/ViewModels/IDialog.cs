@@ -35,7 +35,7 @@ namespace Taltatia.RemoteAccess.App.ViewModels
         event Action<bool> Closing;
 
         /// <summary>
-        /// TaskBase, triggered when closing IDialog.
+        /// Task, completed when closing IDialog.
         /// </summary>
         Task WaitForResult { get; }
 

@@ -8,7 +8,7 @@ namespace Taltatia.RemoteAccess.App.ViewModels
     public interface IViewModel
     {
         /// <summary>
-        /// TaskBase that invokes vmViewModel's data loading.
+        /// Task that invokes the view model's data loading.
         /// </summary>
         Task OnAppearingAsync();
     }

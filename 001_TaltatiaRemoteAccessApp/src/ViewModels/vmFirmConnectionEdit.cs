@@ -99,7 +99,7 @@ namespace Taltatia.RemoteAccess.App.ViewModels
                 Value = firmConnection.ConnectionType
             };
             // The setter only keeps the chosen target for RDP; any other connection type stores
-            // External instead.
+            // OST instead.
             Target = new vmBindable<Target, ConnectionType>(ConnectionType)
             {
                 Getter = () => target,

@@ -91,7 +91,7 @@ internal class vmRdpConnection : vmBase, IConnection, ICanBeReloaded
 
     public void Redraw(bool force)
     {
-        // Without force, a redraw happens only in append mode; other modes skip it.
+        // Without force, a redraw happens only in Reconnect mode; other modes skip it.
         if (!force && options.Value.RdpMode != RdpMode.Reconnect)
         {
             return;

@@ -23,7 +23,7 @@ namespace Taltatia.RemoteAccess.App.Utils.StyleSelectors
                 return BaseStyle;
             }
 
-            // ConnectionDeafultStyle is checked only once a vmFirmConnection row is met, so grids
+            // ConnectionDefaultStyle is checked only once a vmFirmConnection row is met, so grids
             // without such rows work without it.
             if (ConnectionDefaultStyle == null)
             {

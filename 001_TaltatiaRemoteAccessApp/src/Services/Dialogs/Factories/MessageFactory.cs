@@ -17,8 +17,8 @@ namespace Taltatia.RemoteAccess.App.Services.Dialogs.Factories
         }
 
         /// <summary>
-        /// With a null second argument this overload and the Exception one are ambiguous, so
-        /// callers must pass a typed value or omit it.
+        /// With a null or omitted second argument this overload and the Exception one are
+        /// ambiguous, so callers must pass a typed value.
         /// </summary>
         public vmMessage Create(
             string message,
