@@ -99,8 +99,8 @@ internal sealed class AppServices : IDisposable
         services.AddSingleton<cmdFirmConnectionDelete>();
         services.AddSingleton<cmdFirmConnectionConnect>();
         services.AddSingleton<cmdExternalNoteShow>();
-        services.ConfigureWritable<KraOptions>("config.json", null, builder.Configuration.GetSection("Options"));
-        services.ConfigureWritable<Favourites>("favourites.json", null, builder.Configuration.GetSection("Favourites"));
+        services.ConfigureWritable<KraOptions>("config.json", null, builder.Configuration.GetSection(KraOptions.SectionName));
+        services.ConfigureWritable<Favourites>("favourites.json", null, builder.Configuration.GetSection(Favourites.SectionName));
 
         host = builder.Build();
     }
